@@ -468,7 +468,6 @@ namespace CalroNex
                                         sb = new StringBuilder();
                                     }
                                 }
-                                r = r + "$=$";
                                 ustrSegment = Uri.EscapeDataString(sb.ToString());
                                 strConv = ConvertReq(ustrSegment, "", "");
                                 foreach (string proc in strConv.Split(';').ToList())
@@ -482,6 +481,7 @@ namespace CalroNex
                                     r = r + ' ';
 
                                 }
+                                r = r + "$=$";
 
                                 sb = new StringBuilder();
 
@@ -537,6 +537,7 @@ namespace CalroNex
                                 r = r + strConv;
 
                             }
+                            r = r + "$=$";
                         }
                        
                        App.ObjPageObjects.ObjProgress.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(delegate ()
