@@ -284,7 +284,7 @@ namespace CalroNex
                         XmlNode pnod = nodFonts.ParentNode;
 
                         XmlAttributeCollection attribcol = nodFonts.Attributes;
-                        if (counter < rows)
+                        if (counter < rows && pnod.Attributes[0].Value == cmbLang.SelectedValue.ToString())
                         {
                             // Attribute order matters: the first attribute is the display name
                             // (the key), the second is the font type stored in strFontType.
