@@ -226,10 +226,10 @@ namespace CalroNex
         private void Srt_Time(List<SubtitleItem> items, out string start_str, out string end_str)
         {
             TimeSpan ts = TimeSpan.FromMilliseconds(items[cnt].StartTime);
-            // 3723004 ms gives "01:02:03:004".
-            start_str = ts.ToString("hh\\:mm\\:ss\\:fff");
+            // 3723004 ms gives "01:02:03,004".
+            start_str = ts.ToString("hh\\:mm\\:ss\\,fff");
             TimeSpan ts1 = TimeSpan.FromMilliseconds(items[cnt].EndTime);
-            end_str = ts1.ToString("hh\\:mm\\:ss\\:fff");
+            end_str = ts1.ToString("hh\\:mm\\:ss\\,fff");
         }
         public void releaseOtherResources()
         {
