@@ -285,7 +285,7 @@ namespace CalroNex
                             { break; }
                             // Every listed entry is collected. Any entry equal to the new column
                             // name causes that column to be dropped below before it is re-added.
-                            resultList.Add(dr.GetString(3));
+                            resultList.Add(dr.GetString(0));
                         }
                         dr.Close();
                         objCon.Close();
@@ -448,7 +448,7 @@ namespace CalroNex
                         {
                             if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                             { break; }
-                            resultList.Add(dr.GetString(3));
+                            resultList.Add(dr.GetString(0));
                         }
                         dr.Close();
                         objCon.Close();
