@@ -78,6 +78,7 @@ namespace CalroNex
         {
             frmNavigation.Content = App.ObjPageObjects.ObjHome;
 
+            LoadBanner();
             timerImageChange.IsEnabled = true;
             AutoUpdaterDotNET.AutoUpdater.Start("http://updates.example/app/AutoUpdate.xml");
         }
@@ -167,6 +168,7 @@ namespace CalroNex
 
         private void timerImageChange_Tick(object sender, EventArgs e)
         {
+            PlaySlideShow();
         }
         public void PlaySlideShow()
         {
