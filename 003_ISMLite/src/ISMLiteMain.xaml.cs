@@ -692,8 +692,7 @@ namespace ISMLite
                     ISMStruct.cstrKbdTypName = "EP1KBD32.LIN";
                 }
                 ISMStruct.nKeyboard = 4;
-                // This line sets IsCheckable on the phonetic menu item, not IsChecked.
-                InscriptMenuItem.IsChecked = false; EasyPhoneticMenuItem.IsCheckable = true;
+                InscriptMenuItem.IsChecked = false; EasyPhoneticMenuItem.IsChecked = true;
                 ExpTyperwriterChoices.Visibility = Visibility.Hidden;
                 ribbonRadioTypewriter.Visibility = Visibility.Visible;
                 RegistryUpdates.WriteToRegistry(ref ISMStruct, "nKeyboard");
@@ -703,7 +702,7 @@ namespace ISMLite
             }
             else
             {
-                InscriptMenuItem.IsChecked = true; EasyPhoneticMenuItem.IsCheckable = false;
+                InscriptMenuItem.IsChecked = true; EasyPhoneticMenuItem.IsChecked = false;
                 ExpTyperwriterChoices.Visibility = Visibility.Hidden;
                 ribbonRadioTypewriter.Visibility = Visibility.Visible;
                 ribbonRadioInscript.IsChecked = true;
@@ -755,14 +754,14 @@ namespace ISMLite
             // Tray items drive the ribbon radios and raise their click, so one handler holds the
             // logic for both the ribbon and the tray.
             ribbonRadioEasyPhonetic.IsChecked = true;
-            InscriptMenuItem.IsChecked = false; EasyPhoneticMenuItem.IsCheckable = true;
+            InscriptMenuItem.IsChecked = false; EasyPhoneticMenuItem.IsChecked = true;
             ribbonRadioEasyPhonetic.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
         }
 
         private void InscriptMenuItem_Click(object sender, RoutedEventArgs e)
         {
             ribbonRadioInscript.IsChecked = true;
-            InscriptMenuItem.IsChecked = true; EasyPhoneticMenuItem.IsCheckable = false;
+            InscriptMenuItem.IsChecked = true; EasyPhoneticMenuItem.IsChecked = false;
             ribbonRadioInscript.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
         }
 
@@ -795,6 +794,8 @@ namespace ISMLite
 
         public void ShowBallon()
         {
+            // Shows the current typing status as a tray notification.
+            MyNotifyIcon.ShowNotification("ISM Basic", strLabelCurMsg);
         }
         private void btnHelp_Click(object sender, RoutedEventArgs e)
         {
@@ -1081,7 +1082,7 @@ namespace ISMLite
                     else
                         ISMStruct.cstrKbdTypName = var.ToString().ToLower() + "0kbd32.lin";
                     InscriptMenuItem.IsChecked = true;
-                    EasyPhoneticMenuItem.IsCheckable = false;
+                    EasyPhoneticMenuItem.IsChecked = false;
                 }
 
                 // A typewriter layout is kept only when the new script has typewriter DLLs;
@@ -1095,13 +1096,13 @@ namespace ISMLite
                             ribbonRadioTypewriter.IsEnabled = false;
                             ribbonRadioInscript.IsChecked = true;
                             InscriptMenuItem.IsChecked = true;
-                            EasyPhoneticMenuItem.IsCheckable = false;
+                            EasyPhoneticMenuItem.IsChecked = false;
                             ribbonRadioInscript.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
                         }
                         else
                         {
                             InscriptMenuItem.IsChecked = false;
-                            EasyPhoneticMenuItem.IsCheckable = false;
+                            EasyPhoneticMenuItem.IsChecked = false;
                             // Takes the first typewriter DLL found for the new script, then
                             // re-runs the typewriter handler so the gallery and driver match it.
                             string firstvalue = ListTyperwriterDLL.Values.First();
@@ -1117,7 +1118,7 @@ namespace ISMLite
                         ribbonRadioTypewriter.IsEnabled = false;
                         ribbonRadioInscript.IsChecked = true;
                         InscriptMenuItem.IsChecked = true;
-                        EasyPhoneticMenuItem.IsCheckable = false;
+                        EasyPhoneticMenuItem.IsChecked = false;
                         ribbonRadioInscript.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
                     }
                 }
@@ -1130,13 +1131,13 @@ namespace ISMLite
                         ISMStruct.cstrKbdDllName = "EP1KBD32.DLL";
                         ISMStruct.cstrKbdTypName = "EP1KBD32.LIN";
                         InscriptMenuItem.IsChecked = false;
-                        EasyPhoneticMenuItem.IsCheckable = true;
+                        EasyPhoneticMenuItem.IsChecked = true;
                     }
                     else
                     {
                         ribbonRadioInscript.IsChecked = true;
                         InscriptMenuItem.IsChecked = true;
-                        EasyPhoneticMenuItem.IsCheckable = false;
+                        EasyPhoneticMenuItem.IsChecked = false;
                         ribbonRadioInscript.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
                     }
 
