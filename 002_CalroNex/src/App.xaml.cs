@@ -2,15 +2,14 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Xml.Serialization;
-using Excel8 = Microsoft.Office.Interop.Excel;
 using Newtonsoft.Json;
 using MySql.Data.MySqlClient;
 using Oracle.DataAccess.Client;
 using CalroNex.Utility;
-using CalroNex.DownloadDataViews;
 
 namespace CalroNex
 {
+    using Excel8 = global::Excel8.Interop;
     /// <summary>
     /// Interaction logic for App.xaml
     /// </summary>
