@@ -8,7 +8,6 @@ using System.Net;
 using System.IO;
 using Ionic.Zip;
 using System.Security.Cryptography;
-using SubtitlesParserApp;
 using System.Diagnostics.Eventing.Reader;
 
 namespace CalroNex

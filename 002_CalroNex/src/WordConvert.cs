@@ -127,7 +127,7 @@ namespace CalroNex
                 // carriage return, tab, \x01 and space.
                 Object Delimiter = "\r" + "\t" + "\x01" + " ";
                 Object Count = WdConstants.wdForward;
-                Object moveUnit = Interop.WdUnits.wdTable;
+                Object moveUnit = WdUnits.wdTable;
                 // Starts with an empty range at position 0. Any leading separators are skipped,
                 // and the start is then moved to the end, so the range is empty at the first
                 // piece.
