@@ -245,6 +245,61 @@ namespace CalroNex
             LoadCombo();
         }
 
+        /// <summary>
+        /// Fills cmbLang and scripts for the current mode: the scripts of the font list for data
+        /// conversion (their fonts come from LoadFonts on selection), the locales for
+        /// transliteration and translation. Transliteration also gets its directions.
+        /// </summary>
+        public void LoadCombo()
+        {
+            scripts.Clear();
+            cmbLang.Items.Clear();
+            cmbFontOrDirection.Items.Clear();
+            if (App.conversionInfo.conversionOption == 2)
+            {
+                XmlDocument xdoc = new XmlDocument();
+                xdoc.LoadXml(App.xmlData);
+                XmlNodeList nl = xdoc.GetElementsByTagName("GetFontXMLResult");
+                XmlDocument xdoc2 = new XmlDocument();
+                xdoc2.LoadXml(nl.Item(0).InnerText);
+
+                // Each font's parent is its script. As with the fonts, attribute order matters:
+                // the first is the name LoadFonts compares with the selected language, the
+                // second the script code stored in strScriptCode.
+                foreach (XmlNode nodFonts in xdoc2.GetElementsByTagName("font"))
+                {
+                    XmlNode pnod = nodFonts.ParentNode;
+                    scripts[pnod.Attributes[0].Value] = pnod.Attributes[1].Value;
+                }
+            }
+            else if (App.conversionInfo.conversionOption == 1)
+            {
+                // A caret-separated list such as "hi_in^mr_in"; each locale is shown as it is sent.
+                foreach (String locale in App.supported_locales.Split(new char[] { '^' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    scripts[locale] = locale;
+                }
+                // Converter and the output folder name compare the direction with "Forward";
+                // anything else is sent as reverse.
+                cmbFontOrDirection.Items.Add("Forward");
+                cmbFontOrDirection.Items.Add("Reverse");
+                cmbFontOrDirection.SelectedIndex = 0;
+            }
+            else if (App.conversionInfo.conversionOption == 3)
+            {
+                // The service's JSON reply is read as an array of the locales sent as tLocale.
+                foreach (String locale in JsonConvert.DeserializeObject<List<String>>(App.supported_translation_locales))
+                {
+                    scripts[locale] = locale;
+                }
+            }
+            foreach (String key in scripts.Keys)
+            {
+                cmbLang.Items.Add(key);
+            }
+            cmbLang.SelectedIndex = 0;
+        }
+
 
         /// <summary>
         /// For populating fonts for selected Script

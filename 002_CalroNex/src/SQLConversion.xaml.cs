@@ -315,6 +315,52 @@ namespace CalroNex
         }
 
         /// <summary>
+        /// Fills cmbLang and scripts for the current mode: the scripts of the font list for data
+        /// conversion (LoadFonts adds their fonts on selection), or the locales and the directions
+        /// for transliteration.
+        /// </summary>
+        public void LoadCombo()
+        {
+            scripts.Clear();
+            cmbLang.Items.Clear();
+            cmbFontOrDirection.Items.Clear();
+            if (App.conversionInfo.conversionOption == 2)
+            {
+                XmlDocument xmldoc = new XmlDocument();
+                xmldoc.LoadXml(App.xmlData);
+                XmlNodeList nodelist = xmldoc.GetElementsByTagName("GetFontXMLResult");
+                XmlDocument rssDoc = new XmlDocument();
+                rssDoc.LoadXml(nodelist.Item(0).InnerText);
+
+                // A font's parent is its script: the first attribute is the name LoadFonts
+                // compares with the selected language, the second the script code.
+                foreach (XmlNode x in rssDoc.GetElementsByTagName("font"))
+                {
+                    scripts[x.ParentNode.Attributes[0].Value] = x.ParentNode.Attributes[1].Value;
+                }
+            }
+            else if (App.conversionInfo.conversionOption == 1)
+            {
+                // Caret-separated, e.g. "hi_in^mr_in"; the locale is shown and sent as it is.
+                foreach (string locale in App.supported_locales.Split(new char[] { '^' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    scripts[locale] = locale;
+                }
+                // "Forward" and the reverse convert; with "Forward+Reverse" ColumnSelection and
+                // the table converters leave the table as it is.
+                cmbFontOrDirection.Items.Add("Forward");
+                cmbFontOrDirection.Items.Add("Reverse");
+                cmbFontOrDirection.Items.Add("Forward+Reverse");
+                cmbFontOrDirection.SelectedIndex = 0;
+            }
+            foreach (string s in scripts.Keys)
+            {
+                cmbLang.Items.Add(s);
+            }
+            cmbLang.SelectedIndex = 0;
+        }
+
+        /// <summary>
         /// Rebuilds the font list for the selected language from App.xmlData and selects the first
         /// font.
         /// </summary>
