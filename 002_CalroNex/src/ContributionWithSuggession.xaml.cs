@@ -35,6 +35,18 @@ namespace CalroNex
             fillTranslationaLangComboBox();
         }
 
+        /// <summary>
+        /// Lists the languages that SupportedLang_SelectionChanged maps to a target locale, "Odia"
+        /// standing for both of its names.
+        /// </summary>
+        private void fillTranslationaLangComboBox()
+        {
+            foreach (String lang in new String[] { "Bengali", "Gujarati", "Hindi", "Marathi", "Malayalam", "Punjabi", "Kannada", "Tamil", "Telugu", "Odia", "Assamese" })
+            {
+                SupportedLang.Items.Add(lang);
+            }
+        }
+
     /// <summary>
     /// Posts paramName/paramVal as form fields and returns the raw body, or null when GetResponse
     /// fails. Both arrays are indexed together, so paramVal must be at least as long as paramName.
