@@ -234,6 +234,56 @@ namespace CalroNex
         }
 
         /// <summary>
+        /// Reads every run text and SmartArt point text of the copy, converts them in one
+        /// SplitRequest call and fills Data with each piece and its conversion. The text is read
+        /// from outputfile, the Open XML copy; inputFile may be a legacy .ppt that
+        /// PresentationDocument cannot open.
+        /// </summary>
+        public void getOriginalData(string inputFile, string outputfile)
+        {
+            List<string> pieces = new List<string>();
+            System.Text.StringBuilder DataString = new System.Text.StringBuilder();
+            String[] to_split = { "$=$" };
+
+            // Opened read-only and closed again before ConvertFile opens the copy for writing.
+            using (PresentationDocument document = PresentationDocument.Open(outputfile, false))
+            {
+                foreach (SlidePart slide in document.PresentationPart.SlideParts)
+                {
+                    // The same pieces ConvertFile looks up in Data: the text of each a:t run and
+                    // the whole text of each SmartArt point. Empty ones are not sent.
+                    pieces.AddRange(slide.Slide.Descendants<DocumentFormat.OpenXml.Drawing.Text>().Select(t => t.Text).Where(t => t.Length != 0));
+                    foreach (var dataDiagram in slide.DiagramDataParts)
+                    {
+                        pieces.AddRange(dataDiagram.DataModelRoot.Descendants<DocumentFormat.OpenXml.Drawing.Diagrams.Point>().Select(pt => pt.InnerText).Where(t => t.Length != 0));
+                    }
+                }
+            }
+
+            App.ProgressMax = pieces.Count;
+            foreach (string piece in pieces)
+            {
+                if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                    break;
+                DataString.Append(piece + "$=$");
+                current_count++;
+                App.ObjPageObjects.ObjProgress.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(ap));
+            }
+
+            // orig_words and words are paired by index, so the reply must keep the "$=$" markers.
+            // A repeated piece keeps its first conversion.
+            string requestString = DataString.ToString();
+            orig_words = requestString.Split(to_split, StringSplitOptions.None);
+            requestString = con.SplitRequest(requestString, App.conversionInfo.strFontType, App.conversionInfo.strScriptCode);
+            words = requestString.Split(to_split, StringSplitOptions.None);
+            for (int i = 0; i < orig_words.Length && i < words.Length; i++)
+            {
+                if (!Data.ContainsKey(orig_words[i]))
+                    Data.Add(orig_words[i], words[i]);
+            }
+        }
+
+        /// <summary>
         /// Returns the non-empty paragraph texts of one slide in document order. Returns null, not
         /// an empty array, when there are none, and throws on a null slidePart.
         /// </summary>
