@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows;
@@ -44,8 +45,8 @@ namespace CalroNex
 
         /// <summary>
         /// Starts Word through its COM class ID and opens the file named by the filename field,
-        /// using the readOnly, isVisible and missing values. Those fields are assigned only in
-        /// convertData. If opening fails, a message is shown and doc1 keeps its previous value.
+        /// using the readOnly, isVisible and missing values. convertFile assigns those fields before
+        /// calling it. If opening fails, a message is shown and doc1 keeps its previous value.
         /// </summary>
         public void loadWordApplication()
         {
@@ -356,6 +357,89 @@ namespace CalroNex
             {
                 if(!Data.ContainsKey(orig_words[i]))
                 Data.Add(orig_words[i], words[i]);
+            }
+        }
+
+        /// <summary>
+        /// Opens the input, reads and converts its pieces through convertData, then replaces every
+        /// occurrence of each original piece with its converted form (whole words, case matched;
+        /// longer pieces first, so a piece inside a longer one does not spoil the longer one), saves
+        /// the document as outputFile and quits Word. On cancel nothing is saved.
+        /// </summary>
+        public void convertFile(string inputFile, string outputFile)
+        {
+            missing = System.Reflection.Missing.Value;
+            readOnly = false;
+            filename = inputFile;
+            isVisible = true;
+            loadWordApplication();
+            try
+            {
+                if (doc1 == null)
+                {
+                    return;
+                }
+                convertData(inputFile, outputFile);
+                current_count = 0;
+                Object matchCase = true;
+                Object matchWholeWord = true;
+                Object replaceAll = WdReplace.wdReplaceAll;
+                foreach (KeyValuePair<string, string> piece in Data.OrderByDescending(p => p.Key.Length))
+                {
+                    App.ObjPageObjects.ObjFileConversion._busy.WaitOne();
+                    if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                    {
+                        return;
+                    }
+                    current_count++;
+                    if (piece.Key != "")
+                    {
+                        Object findText = piece.Key;
+                        Object replaceWith = piece.Value;
+                        range = doc1.Content;
+                        range.Find.Execute(ref findText, ref matchCase, ref matchWholeWord, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref replaceWith, ref replaceAll, ref missing, ref missing, ref missing, ref missing);
+                    }
+                    App.ObjPageObjects.ObjProgress.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
+                    {
+                        App.ObjPageObjects.ObjProgress.progressBar1.Value = (int)(((float)current_count / (float)Data.Count) * 100);
+                        App.ObjPageObjects.ObjProgress.lblProgressPerc.Content = "Saving file: " + (int)(((float)current_count / (float)Data.Count) * 100) + " % Completed";
+                        App.ObjPageObjects.ObjProgress.lblProgressPerc.UpdateLayout();
+                    }));
+                }
+                Object output = outputFile;
+                try
+                {
+                    doc1.SaveAs(ref output, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing);
+                }
+                catch (Exception)
+                {
+                    MessageBox.Show("Please check for the following:\n\n 1.You might have the output file from previous conversions already opened. Please close it and try again.\n\n 2. Please check if the output folder exists. [Error #88]", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
+            }
+            catch (System.Net.WebException)
+            {
+                MessageBox.Show("Please Check Your Internet Connection. Error #7", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("Error in operation. Error #8", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            finally
+            {
+                // The document is closed without saving again, so the input is left as it was.
+                Object saveChanges = false;
+                if (doc1 != null)
+                {
+                    doc1.Close(ref saveChanges, ref missing, ref missing);
+                }
+                if (wordApp != null)
+                {
+                    wordApp.Quit(ref saveChanges, ref missing, ref missing);
+                }
+                releaseComObject(range);
+                releaseComObject(doc1);
+                releaseComObject(documents);
+                releaseComObject(wordApp);
             }
         }
   
