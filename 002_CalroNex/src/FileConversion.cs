@@ -945,8 +945,7 @@ namespace CalroNex
                                     where files.EndsWith(".xlf")
                                     select files).ToArray();
 
-                strFiles = new String[strcfx2.Length];
-                strcfx2.CopyTo(strFiles, 0);
+                strFiles = strcfx.Concat(strcfx2).ToArray();
 
                 (from x in strFiles select x).ToArray();
             }
