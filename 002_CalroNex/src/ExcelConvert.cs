@@ -375,9 +375,9 @@ namespace CalroNex
                             tmp = tmp.Replace("\\r", "\r");
                         }
 
-                        if (con_data[i].Contains("."))
+                        if (tmp.Contains("."))
                         {
-                            con_data[i] = con_data[i].Substring(0, con_data[i].LastIndexOf('.')).Replace("\\r", "\r");
+                            tmp = tmp.Substring(0, tmp.LastIndexOf('.')).Replace("\\r", "\r");
                         }
                         con_data[i] = tmp;
                     }
