@@ -172,15 +172,13 @@ namespace CalroNex
                             String convChars = elem.Element(ns1 + "source").Value;
                             if (TranslatedText[cnt].TrimEnd('0', '1', '2', '3').Equals(convChars))
                             {
-                                // A newly created target carries the mark in a "status" attribute,
-                                // whereas an existing target gets "state".
                                 elem.Add(new XElement(ns1 + "target",
-                                    new XAttribute("status", "needs-translation"), " "));
+                                    new XAttribute("state", "needs-translation"), " "));
                             }
                             else
                             {
                                 elem.Add(new XElement(ns1 + "target",
-                                    new XAttribute("status", "translated"), TranslatedText[cnt]));
+                                    new XAttribute("state", "translated"), TranslatedText[cnt]));
                             }
                             cnt++;
                         }
