@@ -81,7 +81,7 @@ class MSSQLTableConverter
         }
     public bool Convert()
         {
-        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
             {
             return false;
             }
@@ -124,7 +124,7 @@ class MSSQLTableConverter
                     }
                 for (int loopCnt = 0; loopCnt < loopMax; loopCnt++)
                     {
-                    if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                    if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                         {
                         break;
                         }
@@ -233,7 +233,7 @@ class MSSQLTableConverter
     }
     public bool AddPKColumn()
         {
-        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
             {
             return false;
             }
@@ -250,7 +250,7 @@ class MSSQLTableConverter
             // The last name read wins. A table has at most one identity column.
             while(dr.Read())
                 {
-                if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                     {
                     break;
                     }
@@ -409,7 +409,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
 
     public bool ProcessSettingOne(string addColumnCmd, string copyCmd)
         {
-        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
             {
             return false;
             }
@@ -422,7 +422,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
 
         for (int col = 0; col < App.conversionInfo.ColumnsToConvertCount; col++)
             {
-            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                 {
                 break;
                 }
@@ -449,7 +449,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                 {
                 try
                     {
-                    if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                    if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                         {
                         return false;
                         }
@@ -464,7 +464,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                     SqlDataReader dr = objCom1.ExecuteReader();
                     while (dr.Read())
                         {
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                             {
                             break;
                             }
@@ -490,7 +490,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                     objCom1.Connection = objCon;
                     foreach (String column in columns)
                         {
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                             {
                             break;
                             }
@@ -561,7 +561,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
 
         for (int col = 0; col < App.conversionInfo.ColumnsToConvertCount; col++)
         {
-            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                 {
                 break;
                 }
@@ -586,7 +586,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
 
     public bool ProcessSettingThree(string addColumnCmd, string copyCmd)
         {
-        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
             {
             return false;
             }
@@ -614,7 +614,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
 
         for (int col = 0; col < App.conversionInfo.ColumnsToConvertCount; col++)
             {
-            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                 {
                 break;
                 }
@@ -638,7 +638,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                     SqlDataReader dr = objCom1.ExecuteReader();
                     while (dr.Read())
                         {
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                             {
                             break;
                             }
@@ -660,14 +660,14 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                 objCom1 = new SqlCommand();
                 try
                     {
-                    if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                    if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                         {
                         return false;
                         }
                     objCom1.Connection = objCon;
                     foreach (String column in columns)
                         {
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                             {
                             break;
                             }
@@ -762,7 +762,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
 
     private bool getData(int DSupperLimit, int DSlowerLimit)
         {
-        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
             {
             return false;
             }
@@ -795,7 +795,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
         String sql = "select ";
         for (int i = 0; i < App.conversionInfo.ColumnsToConvertCount; i++)
         {
-            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
             {
                 break;
             }
@@ -834,7 +834,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
 
             for (int row = 0; row < rowCount; row++)
             {
-                if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                 {
                     break;
                 }
@@ -845,7 +845,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                 int lowerLimit = start;
                 for (int col = lowerLimit; col < upperLimit; col++)
                 {
-                    if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                    if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                     {
                         break;
                     }
@@ -885,7 +885,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                 int x = 0;
                 for (int i = 0; i < rowCount; i++)
                 {
-                    if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                    if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                     {
                         break;
                     }
@@ -921,7 +921,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
 
     private Boolean AddData(int DSupperLimit, int DSlowerLimit)
     {
-        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
         {
             return false;
         }
@@ -929,7 +929,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
         {
             for (int i = 0; i <= DSupperLimit - DSlowerLimit; i++)
             {
-                if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                 {
                     break;
                 }
@@ -938,7 +938,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                 SqlCommand cmd = new SqlCommand();
                 for (int col = 0; col < App.conversionInfo.ColumnsToConvertCount; col++)
                 {
-                    if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                    if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                     {
                         break;
                     }

@@ -238,7 +238,7 @@ namespace CalroNex
         // This function is called to process setting by 1st method of conversion 
         public Boolean ProcessSettingOne(string addColumnCmd,string copyCmd)
         {
-            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
             { return false; }
            
             Boolean success = false;
@@ -246,7 +246,7 @@ namespace CalroNex
             string cmdAppend = "";
             for (int i = 0; i < App.conversionInfo.ColumnsToConvertCount; i++)
             {
-                if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                 { break; }
 
                 dataType = ModifyDatatype(i);
@@ -273,7 +273,7 @@ namespace CalroNex
                 {
                     try
                     {
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                         { return false; }
                         objCon.Open();
                         objCom1 = new MySqlCommand("SHOW COLUMNS FROM " + App.conversionInfo.NewTableName, objCon);
@@ -281,7 +281,7 @@ namespace CalroNex
                         MySqlDataReader dr = objCom1.ExecuteReader();
                         while (dr.Read())
                         {
-                            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                             { break; }
                             // Every listed entry is collected. Any entry equal to the new column
                             // name causes that column to be dropped below before it is re-added.
@@ -300,14 +300,14 @@ namespace CalroNex
                 {
                     try
                     {
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                         { return false; }
                         objCon.Open();
                         objCom1 = new MySqlCommand();
                         objCom1.Connection = objCon;
                         foreach (String s in resultList)
                         {
-                            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                             { break; }
                             if (s == App.conversionInfo.ColumnsToConvertNew[i].Name)
                             {
@@ -372,7 +372,7 @@ namespace CalroNex
             CreateNewTable(false);
             for (int i = 0; i < App.conversionInfo.ColumnsToConvertCount; i++)
             {
-                if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                 { break; }
                 addColumnCmd = "ALTER TABLE " + App.conversionInfo.NewTableName + " MODIFY ";
                 dataType = ModifyDatatype(i);
@@ -400,7 +400,7 @@ namespace CalroNex
         // This function is called to process setting by 3rd method of conversion
         public Boolean ProcessSettingThree(string addColumnCmd,string copyCmd)
         {
-            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
             { return false; }
             Boolean success = false;
 
@@ -422,7 +422,7 @@ namespace CalroNex
            
             for (int i = 0; i < App.conversionInfo.ColumnsToConvertCount; i++)
             {
-                if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                 { break; }
                 //datatype modification
                 dataType = ModifyDatatype(i);
@@ -438,7 +438,7 @@ namespace CalroNex
                 {
                     try
                     {
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                         { return false; }
                         objCon.Open();
                         objCom1 = new MySqlCommand("SHOW COLUMNS FROM " + App.conversionInfo.NewTableName, objCon);
@@ -446,7 +446,7 @@ namespace CalroNex
                         MySqlDataReader dr = objCom1.ExecuteReader();
                         while (dr.Read())
                         {
-                            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                             { break; }
                             resultList.Add(dr.GetString(0));
                         }
@@ -465,12 +465,12 @@ namespace CalroNex
                     try
                     {
                        
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                         { return false; }
                         objCom1.Connection = objCon;
                         foreach (String s in resultList)
                         {
-                            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                             { break; }
                             if (s == App.conversionInfo.ColumnsToConvertNew[i].Name)
                             {
@@ -550,7 +550,7 @@ namespace CalroNex
 
         public bool AlterTable()
         {
-            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
             { return false; }
             bool success = false;
             string addColumnCmd = "";
@@ -666,7 +666,7 @@ namespace CalroNex
             
             for (int i = 0; i < App.conversionInfo.ColumnsToConvertCount; i++)
             {
-                if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                 { break; }
                 String currentColumnUpdated = App.conversionInfo.ColumnsToConvert[i].Name;
                 // Counts only non-null cells, to size the progress bar. A failed count is reported
@@ -700,7 +700,7 @@ namespace CalroNex
             {
                 // Cancelling through these breaks still falls through to "Conversion complete" and
                 // returns true. Only the check before Fill returns false.
-                if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                 { break; }
                 string currentColToRetrieve = App.conversionInfo.ColumnsToConvert[i].Name;
                 String currentColumnUpdated;
@@ -721,12 +721,12 @@ namespace CalroNex
                 concatString = "";
 
                 try{
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                         { return false; }
                         dataAdapter1.Fill(_singleColumnData);
                         foreach (DataRow row in _singleColumnData.Tables[0].Rows)
                             {
-                                if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                                if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                                 { break; }
                                 String col = row[0].ToString();
                                 // A NULL cell becomes "" through ToString and is skipped here.
@@ -772,7 +772,7 @@ namespace CalroNex
                             resultSplit = concatResultString.Split(delimiter, StringSplitOptions.None);
                             for (int j = 0; j < split.Length; j++)
                             {
-                                if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                                if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                                 { break; }
                                 // The first translation stored for a value wins. Data is a field
                                 // and is not cleared between columns, so keys from earlier columns
@@ -784,7 +784,7 @@ namespace CalroNex
                             }
                             foreach (string key in Data.Keys)
                             {
-                                if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
+                                if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending)
                                 { break; }
                                 string _key = "";
                                 string _val = "";

@@ -227,7 +227,7 @@ namespace CalroNex
         public bool ProcessSettingOne(string addColumnCmd,string copyCmd)
         {
             // A pending cancel stops the work before any statement is built.
-            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                 return false;
 
             bool execution = false;
@@ -238,7 +238,7 @@ namespace CalroNex
 
             for (int i = 0; i < App.conversionInfo.ColumnsToConvertCount; i++)
             {
-                if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                     break;
 
                 data_type = ModifyDatatype(i);
@@ -262,7 +262,7 @@ namespace CalroNex
                 {
                     try
                     {
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                             return false;
                         objCon.Open();
                         objCom1 = new OracleCommand();
@@ -274,7 +274,7 @@ namespace CalroNex
                         OracleDataReader obRreader = objCom1.ExecuteReader();
                         while (obRreader.Read())
                         {
-                            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                                 break;
                             columns.Add(obRreader.GetString(0));
                         }
@@ -291,14 +291,14 @@ namespace CalroNex
                     try
                     {
 
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                             return false;
                         objCon.Open();
                         objCom1 = new OracleCommand();
                         objCom1.Connection = objCon;
                         foreach (string col in columns)
                         {
-                            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                                 break;
                             if (col == App.conversionInfo.ColumnsToConvertNew[i].Name)
                             {
@@ -337,7 +337,7 @@ namespace CalroNex
 
         public bool ProcessSettingTwo(string addColumnCmd)
         {
-            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                 return false;
 
             bool execution = false;
@@ -361,7 +361,7 @@ namespace CalroNex
 
             for (int i = 0; i < App.conversionInfo.ColumnsToConvertCount; i++)
             {
-                if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                     break;
                 // MODIFY changes the type of each column in place in the copied table, one
                 // statement per column. A failure is reported and the loop moves on to the next
@@ -387,7 +387,7 @@ namespace CalroNex
 
         public bool ProcessSettingThree(string addColumnCmd,string copyCmd)
         {
-            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                 return false;
 
             bool execution = false;
@@ -408,7 +408,7 @@ namespace CalroNex
 
             for (int i = 0; i < App.conversionInfo.ColumnsToConvertCount; i++)
             {
-                if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                     break;
 
                 data_type = ModifyDatatype(i);
@@ -418,7 +418,7 @@ namespace CalroNex
                 {
                     try
                     {
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                             return false;
                         objCon.Open();
                         objCom1 = new OracleCommand();
@@ -430,7 +430,7 @@ namespace CalroNex
                         OracleDataReader obRreader = objCom1.ExecuteReader();
                         while (obRreader.Read())
                         {
-                            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                                 break;
                             columns.Add(obRreader.GetString(0));
                         }
@@ -448,12 +448,12 @@ namespace CalroNex
                     try
                     {
 
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                             return false;
                         objCom1.Connection = objCon;
                         foreach (string col in columns)//check which column exists
                         {
-                            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                                 break;
                             if (col == App.conversionInfo.ColumnsToConvertNew[i].Name)
                             {
@@ -557,7 +557,7 @@ namespace CalroNex
 
         public bool GetDataAndConvert() 
         {
-            if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+            if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                 return false;
 
             App.ProgressValue = 0;
@@ -692,13 +692,13 @@ namespace CalroNex
                 resultString = "";
                 try
                 {
-                    if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                    if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                         return false;
                     adapter.Fill(dataSet1);
                     foreach (DataRow row in dataSet1.Tables[0].Rows)
                     {
 
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                             break;
                         sValue = row[0].ToString();
 
@@ -755,7 +755,7 @@ namespace CalroNex
                     // column with Error Code #1.
                     for (int sCounter = 0; sCounter < stringString.Length; sCounter++)
                     {
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                             break;
 
                         // A key that is already present keeps its first translation. The trailing
@@ -773,7 +773,7 @@ namespace CalroNex
                     // and runs each one as an UPDATE against the current column.
                     foreach (var oldValue1 in Data.Keys)
                     {
-                        if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
+                        if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                             break;
 
                         string newValue1 = "";
