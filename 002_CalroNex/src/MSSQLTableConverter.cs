@@ -854,10 +854,8 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                    
                     if (sourceData.Trim().Length != 0)
                     {
-                        sourceData = sourceData.Replace("'", ">~<");
                         // Only non-blank cells are sent, each followed by "$=$". A row with one
-                        // blank of two columns therefore adds one piece, not two. Apostrophes go
-                        // out as ">~<".
+                        // blank of two columns therefore adds one piece, not two.
                         SourceDataB.Append(sourceData + "$=$");
                     }
                     if (App.ProgressValue % 1 == 0)
