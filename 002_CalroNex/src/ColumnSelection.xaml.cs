@@ -184,7 +184,7 @@ namespace CalroNex
                         // leave "50".
                         strColValues = reader.GetString(1).Split(splitter, StringSplitOptions.None);
                         colDataType = strColValues[0].ToString();
-                        colSize = strColValues[1].ToString().Replace(")", "");
+                        colSize = strColValues.Length > 1 ? strColValues[1].ToString().Replace(")", "") : null;
                         if (!IsColumnNonConvertible(colDataType))
                         {
                             _ColumnCollection.Add(new ColumnData { Name = colName, DataType = colDataType, Size = colSize });
