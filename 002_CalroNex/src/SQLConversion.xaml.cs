@@ -346,11 +346,8 @@ namespace CalroNex
                 {
                     scripts[locale] = locale;
                 }
-                // "Forward" and the reverse convert; with "Forward+Reverse" ColumnSelection and
-                // the table converters leave the table as it is.
                 cmbFontOrDirection.Items.Add("Forward");
                 cmbFontOrDirection.Items.Add("Reverse");
-                cmbFontOrDirection.Items.Add("Forward+Reverse");
                 cmbFontOrDirection.SelectedIndex = 0;
             }
             foreach (string s in scripts.Keys)
