@@ -356,7 +356,7 @@ namespace CalroNex
                                 {
                                     int strSegmentlen = strSegment.Length;
                                     int removeIndex = sb.Length - strSegment.Length;
-                                    sb.Remove(removeIndex-3, strSegmentlen);
+                                    sb.Remove(removeIndex-3, strSegmentlen + 3);
                                     s1.Add(sb.ToString() + "$=$");
                                     sb.Clear();
                                     sb.Append(strSegment);
