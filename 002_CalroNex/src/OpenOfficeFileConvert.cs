@@ -115,7 +115,7 @@ namespace CalroNex
                         // The last character is a one-character marker and is dropped, e.g. "abc1"
                         // becomes "abc". Because that character is the final one, LastIndexOf
                         // finds it at Length - 1.
-                        string chr = con_data[i].Substring(con_data[i].Length - 1, 1);
+                        string chr = con_data[i].Length == 0 ? "" : con_data[i].Substring(con_data[i].Length - 1, 1);
                         if (chr == "0")
                         {
                             con_data[i] = con_data[i].Substring(0, con_data[i].LastIndexOf('0')).Replace("\\r", "\r");
