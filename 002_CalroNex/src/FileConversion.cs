@@ -252,6 +252,15 @@ namespace CalroNex
         /// </summary>
         public void LoadCombo()
         {
+            LoadCombo(scripts, cmbLang, cmbFontOrDirection, true);
+        }
+
+        /// <summary>
+        /// The body of both pages' LoadCombo; translation locales are listed only where
+        /// withTranslation is set (the file page).
+        /// </summary>
+        internal static void LoadCombo(SortedDictionary<String, String> scripts, ComboBox cmbLang, ComboBox cmbFontOrDirection, bool withTranslation)
+        {
             scripts.Clear();
             cmbLang.Items.Clear();
             cmbFontOrDirection.Items.Clear();
@@ -285,7 +294,7 @@ namespace CalroNex
                 cmbFontOrDirection.Items.Add("Reverse");
                 cmbFontOrDirection.SelectedIndex = 0;
             }
-            else if (App.conversionInfo.conversionOption == 3)
+            else if (withTranslation && App.conversionInfo.conversionOption == 3)
             {
                 // The service's JSON reply is read as an array of the locales sent as tLocale.
                 foreach (String locale in JsonConvert.DeserializeObject<List<String>>(App.supported_translation_locales))

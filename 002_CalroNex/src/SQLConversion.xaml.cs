@@ -321,40 +321,7 @@ namespace CalroNex
         /// </summary>
         public void LoadCombo()
         {
-            scripts.Clear();
-            cmbLang.Items.Clear();
-            cmbFontOrDirection.Items.Clear();
-            if (App.conversionInfo.conversionOption == 2)
-            {
-                XmlDocument xmldoc = new XmlDocument();
-                xmldoc.LoadXml(App.xmlData);
-                XmlNodeList nodelist = xmldoc.GetElementsByTagName("GetFontXMLResult");
-                XmlDocument rssDoc = new XmlDocument();
-                rssDoc.LoadXml(nodelist.Item(0).InnerText);
-
-                // A font's parent is its script: the first attribute is the name LoadFonts
-                // compares with the selected language, the second the script code.
-                foreach (XmlNode x in rssDoc.GetElementsByTagName("font"))
-                {
-                    scripts[x.ParentNode.Attributes[0].Value] = x.ParentNode.Attributes[1].Value;
-                }
-            }
-            else if (App.conversionInfo.conversionOption == 1)
-            {
-                // Caret-separated, e.g. "hi_in^mr_in"; the locale is shown and sent as it is.
-                foreach (string locale in App.supported_locales.Split(new char[] { '^' }, StringSplitOptions.RemoveEmptyEntries))
-                {
-                    scripts[locale] = locale;
-                }
-                cmbFontOrDirection.Items.Add("Forward");
-                cmbFontOrDirection.Items.Add("Reverse");
-                cmbFontOrDirection.SelectedIndex = 0;
-            }
-            foreach (string s in scripts.Keys)
-            {
-                cmbLang.Items.Add(s);
-            }
-            cmbLang.SelectedIndex = 0;
+            FileConversion.LoadCombo(scripts, cmbLang, cmbFontOrDirection, false);
         }
 
         /// <summary>
