@@ -84,7 +84,7 @@ namespace CalroNex
                             
                                 try
                                 {
-                                    xrange = App.workSheet.Cells[i, j];
+                                    xrange = usedRange[i, j];
                                     str = Convert.ToString(xrange.Value2);
 
                                     if (!string.IsNullOrEmpty(str) && str != "" && str != null)
@@ -256,7 +256,7 @@ namespace CalroNex
 
                             try
                             {
-                                xrange = App.workSheet.Cells[i, j];
+                                xrange = usedRange[i, j];
                                 str = Convert.ToString(xrange.Value2);
 
                                 if (!string.IsNullOrEmpty(str) && str != "" && str != null)
