@@ -97,6 +97,7 @@ namespace CalroNex
         private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
         {
             App.conversionInfo.filesConverted = 0;
+            App.status = "";
             // Starts in the signalled (running) state, so a new run is never left paused by an
             // earlier PauseWorker.
             _busy.Set();                
