@@ -44,6 +44,7 @@ namespace CalroNex
                 GetLineCount();
 
                 App.ProgressMax = cnt;                
+                App.reader.Close();
                 App.reader = null;
                 // The counting pass leaves the first reader at end of stream, so a fresh reader
                 // starts the file again.

@@ -47,6 +47,7 @@ namespace CalroNex
                 // GetLineCount reads the reader to its end, so a fresh reader has to be opened
                 // before the contents can be read.
                 GetLineCount();
+                App.reader.Close();
                 App.reader = null;
                 App.reader = new StreamReader(inputFile, Encoding.Default);
                 App.writer = new StreamWriter(outputfile, false, System.Text.Encoding.Unicode);

@@ -52,6 +52,7 @@ namespace CalroNex
                }
                 App.reader = new StreamReader(inputFile, Encoding.Default);
                 GetLineCount();
+                App.reader.Close();
                 App.reader = null;
                 App.reader = new StreamReader(inputFile, Encoding.Unicode);
                 // StreamWriter with no encoding argument writes UTF-8. doc.Save writes through
