@@ -223,8 +223,9 @@ namespace CalroNex
                           if (newPwd.Password == RetypePwd.Password)
                           {                            
                                // Success is detected only by the text "true" in the reply. Any
-                               // other reply leaves the user on this page with no message.
-                               if(ChangePassword(oldpwd.Password, newPwd.Password, RetypePwd.Password).Contains("true"))
+                               // other reply, or null when the service refused (ChangePassword has
+                               // then shown its message), leaves the user on this page.
+                               if((ChangePassword(oldpwd.Password, newPwd.Password, RetypePwd.Password) ?? "").Contains("true"))
                                 {
                                     System.Windows.MessageBox.Show("Password change Successfully");
                                     App.mn.frmNavigation.Content = App.ObjPageObjects.objcontribution;
