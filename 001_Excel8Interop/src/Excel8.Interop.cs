@@ -11,7 +11,7 @@ namespace Excel8.Interop
         /// Events arrive through IDispatch by DispId, so these numbers must match the type library.
         /// </summary>
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall), DispId(0x63c)]
-        void BeforeRefresh([In] ref bool Cancel);
+        void BeforeRefresh([In, Out] ref bool Cancel);
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall), DispId(0x63d)]
         void AfterRefresh([In] bool Success);
     }
