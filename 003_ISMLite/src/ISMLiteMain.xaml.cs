@@ -410,8 +410,9 @@ namespace ISMLite
             catch (Exception exp)
             {
                 // A hidden owner window makes the message box appear even though the main window
-                // may not be shown yet.
+                // may not be shown yet. The window is not opened half set up: the program ends.
                 MessageBox.Show(CreateHiddenWindow(), exp.Message);
+                Environment.Exit(1);
             }
         }
       
