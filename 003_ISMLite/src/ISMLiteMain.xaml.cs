@@ -1307,11 +1307,11 @@ namespace ISMLite
             string strFloatingKbdPath = Directory.GetCurrentDirectory();
             string strFloatingKbdExe = strFloatingKbdPath + @"\IPFltKbd.exe";
 
-            // When the executable is missing, a message is shown but the code goes on to the start
-            // below.
+            // When the executable is missing, a message is shown and nothing is started.
             if (!File.Exists(strFloatingKbdExe))
             {
                 System.Windows.Forms.MessageBox.Show("Floating Keyboard not supported or not installed properly.");
+                return;
             }
 
             //KbdType,ScriptMN,KbdFile,KbdDllFile,CapsLock,GetRomChar,DefaultOTF
