@@ -50,11 +50,11 @@ namespace ISMLite
         /// <summary>
         /// Layout used as the WM_COPYDATA payload descriptor sent to the floating keyboard window.
         /// </summary>
-        [StructLayout(LayoutKind.Sequential, Pack = 1)]
+        [StructLayout(LayoutKind.Sequential)]
         public struct COPYDATASTRUCT
         {
             public IntPtr dwData;
-            public long cbData;
+            public int cbData;
             public IntPtr lpData;
         }
 
