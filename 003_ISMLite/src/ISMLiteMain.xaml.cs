@@ -1460,11 +1460,11 @@ namespace ISMLite
                 scriptfontlist.m_FontCount = 1;
                 scriptfontlist.m_FontList = new StructFontList_Name();
                 scriptfontlist.m_FontList.name = strfontFamilyName;
-                IntPtr IpcStrPtr_Font = Marshal.AllocCoTaskMem(Marshal.SizeOf(scriptfontlist));
+                // The receiver's font list holds 32 names: 32 * 32 + 4 gives 1028 bytes, the declared
+                // payload size, and the buffer is allocated at that size so the copy stays inside it.
+                IntPtr IpcStrPtr_Font = Marshal.AllocCoTaskMem(32 * 32 + 4);
                 Marshal.StructureToPtr(scriptfontlist, IpcStrPtr_Font, false);
                 cds_kbd.dwData = IntPtr.Zero;
-                // 32 * 32 + 4 gives 1028 bytes as the declared payload size for the font list
-                // message.
                 cds_kbd.cbData = 32 * 32+4 ;
                 cds_kbd.lpData = IpcStrPtr_Font;
 
