@@ -1702,9 +1702,7 @@ namespace ISMLite
             if (result == true)
             {
                 cst_kbdpath.Insert(0, dlgOpen.FileName);
-                // Choosing a file while Custom is already active does nothing more: the new file
-                // is not loaded.
-                if (ISMStruct.nKeyboard != 3)
+                // The chosen file is loaded, also when Custom is already active.
                 {
                     ISMStruct.nKeyboard = 3;
                     ExpTyperwriterChoices.Visibility = Visibility.Hidden;
