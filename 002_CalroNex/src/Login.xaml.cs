@@ -51,16 +51,16 @@ namespace CalroNex
             byte[] data = Encoding.UTF8.GetBytes(sb.ToString());
            
             httpWebRequest.ContentLength = data.Length;
-            // The connection opens here, outside the try. A network failure at this point is
-            // thrown to the caller, not turned into "Unauthorise User".
-            using (var stream = httpWebRequest.GetRequestStream())
-            {
-                stream.Write(data, 0, data.Length);
-            }           
             string json;
             json = null;
             try
             {
+                    // The connection opens here, inside the try. A network failure at this point
+                    // leaves json null and is turned into "Unauthorise User".
+                    using (var stream = httpWebRequest.GetRequestStream())
+                    {
+                        stream.Write(data, 0, data.Length);
+                    }
                     // A non-success status makes GetResponse throw. The catch then leaves json
                     // null, and the method returns "Unauthorise User".
                     using (var httpResponse = httpWebRequest.GetResponse() as HttpWebResponse)
@@ -269,14 +269,14 @@ namespace CalroNex
             sb.AppendFormat("OldPassword={0}&NewPassword={1}&ConfirmPassword={2}&Authorization={3}&UserProfile={4}", Uri.EscapeDataString(Password ?? ""), Uri.EscapeDataString(NewPassword ?? ""), Uri.EscapeDataString(RetypePassword ?? ""), Uri.EscapeDataString("Bearer " + gAuthorisationToken), "lpmfdashboard");
             byte[] data = Encoding.UTF8.GetBytes(sb.ToString());
             httpWebRequest.ContentLength = data.Length;
-            using (var stream = httpWebRequest.GetRequestStream())
-            {
-                stream.Write(data, 0, data.Length);
-            }
             string json;
             json = null;
             try
             {
+                using (var stream = httpWebRequest.GetRequestStream())
+                {
+                    stream.Write(data, 0, data.Length);
+                }
                 using (var httpResponse = httpWebRequest.GetResponse() as HttpWebResponse)
                 {
                     json = new StreamReader(httpResponse.GetResponseStream()).ReadToEnd();
