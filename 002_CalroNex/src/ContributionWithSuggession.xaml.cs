@@ -348,17 +348,16 @@ namespace CalroNex
             // Set the ContentLength property of the WebRequest.  
             request.ContentLength = byteArray.Length;
 
-            // Get the request stream.  
-            using (Stream dataStream = request.GetRequestStream())
-            {
-                // Write the data to the request stream.  
-                dataStream.Write(byteArray, 0, byteArray.Length);
-            }
-
             string result= null;
 
             try
             {
+                // Get the request stream.  
+                using (Stream dataStream = request.GetRequestStream())
+                {
+                    // Write the data to the request stream.  
+                    dataStream.Write(byteArray, 0, byteArray.Length);
+                }
                 ServicePointManager.Expect100Continue = false;
                 using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
                 {
