@@ -103,7 +103,7 @@ namespace CalroNex
 
                         App.ObjPageObjects.ObjProgress.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
                         {
-                            App.ObjPageObjects.ObjProgress.progressBar1.Value = (int)(((float)cnt / (float)App.ProgressMax) * 100);
+                            App.ObjPageObjects.ObjProgress.progressBar1.Value = (int)(((float)cnt1 / (float)App.ProgressMax) * 100);
                             App.ObjPageObjects.ObjProgress.lblProgressPerc.Content = "Reading file: " + (int)(((float)cnt1 / (float)App.ProgressMax) * 100) + " % Completed";
                             App.ObjPageObjects.ObjProgress.lblProgressPerc.UpdateLayout();
                         }));
