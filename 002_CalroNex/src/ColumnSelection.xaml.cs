@@ -298,9 +298,10 @@ namespace CalroNex
                     //Increasing data size during data conversion as bytes will increase depending on the language
                     App.conversionInfo.ColumnsToConvertNew[k].Datatype = colDataType;
                     // The size grows by 10 and is capped at 4000. For example, 50 becomes 60, and
-                    // both 3995 and 4000 become 4000. The source column and the new column both
-                    // get the grown size.
-                    if ((colSize + 10) > 4000)
+                    // both 3995 and 4000 become 4000, as does a text or max-length column whose
+                    // precision is int.MaxValue (the test adds nothing, so it cannot overflow).
+                    // The source column and the new column both get the grown size.
+                    if (colSize > 4000 - 10)
                     { // for MSSQL column size of nvarchar, char, nchar cannot be more than 4000
                         colSize = 4000;
                     }
