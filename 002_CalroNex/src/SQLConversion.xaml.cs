@@ -824,7 +824,8 @@ namespace CalroNex
                     MySqlDataReader reader = cmd.ExecuteReader();
                     while (reader.Read())
                     {
-                        App.conversionInfo.PrimaryKeyColumns.Add(reader.GetString(3));
+                        // SHOW KEYS returns Column_name at index 4 (index 3 is Seq_in_index).
+                        App.conversionInfo.PrimaryKeyColumns.Add(reader.GetString(4));
                     }
                     cmd = null;
                     MyConnection.Close();
