@@ -614,12 +614,16 @@ namespace CalroNex
                 MessageBox.Show("Please enter Password.", "GIST Data Converter", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
+            // A click while the previous load is still running is ignored, as RunWorkerAsync
+            // would throw InvalidOperationException.
+            if (backgroundWorker1.IsBusy)
+            {
+                return;
+            }
             // User and server are trimmed; the password is kept exactly as typed.
             App.connectionInfo.UserID = txtUsername.Text.Trim();
             App.connectionInfo.Password = passwordBox1.Password;
             App.connectionInfo.DataSource = txtServerName.Text.Trim();
-            // RunWorkerAsync throws InvalidOperationException if the previous load has not
-            // finished.
             backgroundWorker1.RunWorkerAsync();
         }
 
