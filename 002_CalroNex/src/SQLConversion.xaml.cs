@@ -501,10 +501,10 @@ namespace CalroNex
             OracleConnection myConn = new OracleConnection();
             myConn.ConnectionString = strConnString;
             OracleCommand cmd = myConn.CreateCommand();
-            // Only tables owned by the login user are listed. The owner is matched exactly against
-            // the user ID as entered after trimming.
+            // Only tables owned by the login user are listed. Oracle stores the owner in upper
+            // case, so the user ID as entered after trimming is upper-cased for the match.
             cmd.CommandText = "SELECT owner, table_name FROM all_tables where owner=:owner";
-            cmd.Parameters.Add(new OracleParameter("owner", App.connectionInfo.UserID));
+            cmd.Parameters.Add(new OracleParameter("owner", App.connectionInfo.UserID.ToUpper()));
             try
             {
                 myConn.Open();
