@@ -539,6 +539,11 @@ namespace CalroNex
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message + "\n Strack Trace:: " + ex.StackTrace.ToString());
+                return false;
+            }
+            finally
+            {
+                myConn.Close();
             }
             return true;
         }
