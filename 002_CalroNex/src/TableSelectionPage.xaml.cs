@@ -256,8 +256,8 @@ namespace CalroNex
                 else
                     App.conversionInfo.ColumnsToConvertNew[i].Name = App.conversionInfo.locale + "_" + App.conversionInfo.ColumnsToConvert[i].Name;
                 // An existing column with the target name is dropped first, so the single ADD
-                // statement does not fail on a duplicate name. The comparison is exact-case
-                // against names as stored in all_tab_columns.
+                // statement does not fail on a duplicate name. Oracle stores unquoted table and
+                // column names in upper case, so both names are upper-cased for the lookup.
                 if (App.conversionInfo.IsTableExists)//check if the column from converted result already exists
                 {
                     try
@@ -269,7 +269,7 @@ namespace CalroNex
                         objCom1.Connection = objCon;
                         objCom1.CommandType = CommandType.Text;
                         objCom1.CommandText = "SELECT  column_name from all_tab_columns where table_name = :tableName";
-                        objCom1.Parameters.Add(new OracleParameter("tableName", App.conversionInfo.NewTableName));
+                        objCom1.Parameters.Add(new OracleParameter("tableName", App.conversionInfo.NewTableName.ToUpper()));
 
                         OracleDataReader obRreader = objCom1.ExecuteReader();
                         while (obRreader.Read())
@@ -300,7 +300,7 @@ namespace CalroNex
                         {
                             if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                                 break;
-                            if (col == App.conversionInfo.ColumnsToConvertNew[i].Name)
+                            if (col == App.conversionInfo.ColumnsToConvertNew[i].Name.ToUpper())
                             {
                                 string dropCmd = "ALTER TABLE " + App.conversionInfo.NewTableName + " DROP COLUMN " + App.conversionInfo.ColumnsToConvertNew[i].Name;
                                 objCom1.CommandText = dropCmd;
@@ -455,7 +455,7 @@ namespace CalroNex
                         {
                             if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                                 break;
-                            if (col == App.conversionInfo.ColumnsToConvertNew[i].Name)
+                            if (col == App.conversionInfo.ColumnsToConvertNew[i].Name.ToUpper())
                             {
                                 string dropCmd = "ALTER TABLE " + App.conversionInfo.NewTableName + " DROP COLUMN " + App.conversionInfo.ColumnsToConvertNew[i].Name;
                                 objCom1.CommandText = dropCmd;
