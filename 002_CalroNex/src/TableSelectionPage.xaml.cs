@@ -88,8 +88,6 @@ namespace CalroNex
                 {
                     App.versionInfo = "Oracle " + version;
                 }
-
-                App.versionInfo = objCon.ServerVersion;
             }
             catch (Exception)
             {
