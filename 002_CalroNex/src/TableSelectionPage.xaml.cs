@@ -691,7 +691,11 @@ namespace CalroNex
                 try
                 {
                     if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
+                    {
+                        con1.Close();
+                        con.Close();
                         return false;
+                    }
                     adapter.Fill(dataSet1);
                     foreach (DataRow row in dataSet1.Tables[0].Rows)
                     {
