@@ -160,6 +160,8 @@ namespace CalroNex
                             }
                         }
                     }
+                    dr.Close();
+                    conn.Close();
                 }
                 else if (App.fType == "mysql")
                 {
@@ -220,6 +222,8 @@ namespace CalroNex
                             _ColumnCollection.Add(new ColumnData { Name = colName, DataType = colDataType, Size = colSize });
                         }
                     }
+                    dr.Close();
+                    conn.Close();
                 }
             }
             catch (Exception e)
