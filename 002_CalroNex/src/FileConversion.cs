@@ -427,6 +427,11 @@ namespace CalroNex
                         txtSourceFolder.Text = inputFolderPath;
                     }));
                 }
+                else
+                {
+                    // The rejected folder is dropped; the conversion keeps the folder shown.
+                    inputFolderPath = txtSourceFolder.Text;
+                }
 
                 // .NET Framework rejects directory names of 248 characters or more, so longer
                 // folders could not be used as conversion paths.
@@ -465,6 +470,7 @@ namespace CalroNex
                 catch (UnauthorizedAccessException)
                 {
                     MessageBox.Show(App.mn, "You don't have permission to access the output folder. Please select a different folder or contact your administrator. Error #93", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    outputFolderPath = txtDestFolder.Text;
                     return;
                 } 
 
