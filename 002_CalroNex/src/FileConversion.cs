@@ -582,9 +582,9 @@ namespace CalroNex
 
         private void browseAndConvert(DirectoryInfo inputDInfo)
         {
+            DirectoryInfo outputDInfoTemp = null;
             try
             {
-                DirectoryInfo outputDInfoTemp = null;
                 // Keeps the parent level's output folder so it can be skipped when walking
                 // subfolders. Without this, an output folder placed inside the input folder would
                 // be walked and converted again.
@@ -800,6 +800,10 @@ namespace CalroNex
             }
             catch (Exception E)
             {
+                // A converter or copy that fails ends this folder: steps back up as above and
+                // reports it (on the worker thread, so without an owner window).
+                outputDInfo = outputDInfoTemp;
+                MessageBox.Show(E.Message + " Error #4", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         private bool hasDirectories(DirectoryInfo dInfo)
