@@ -636,9 +636,11 @@ namespace CalroNex
                 {
                     convertFiles(fi);
 
-                    // On cancel, returns before any originals are copied into the output folder.
+                    // On cancel, steps back up and returns before any originals are copied into the
+                    // output folder.
                     if (backgroundWorker1.CancellationPending)
                     {
+                        outputDInfo = outputDInfo.Parent;
                         return;
                     }
 
