@@ -824,7 +824,7 @@ namespace CalroNex
             catch (UnauthorizedAccessException E)
             {
                 hasDir = false;
-                MessageBox.Show(App.mn, E.Message + " Error #3", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(E.Message + " Error #3", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
             return hasDir;
@@ -1176,7 +1176,7 @@ namespace CalroNex
             }
             catch (System.Net.WebException)
             {
-                MessageBox.Show(App.mn, "Error in operation.  Error #4", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("Error in operation.  Error #4", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
