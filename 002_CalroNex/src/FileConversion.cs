@@ -658,7 +658,7 @@ namespace CalroNex
                     if (App.fType == "text")
                     {
                         strWord = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                   where files.EndsWith(".txt")
+                                   where files.ToLower().EndsWith(".txt")
                                    select files).ToArray();
                         strFiles = new String[strWord.Length];
                         strWord.CopyTo(strFiles, 0);
@@ -668,7 +668,7 @@ namespace CalroNex
                     else if (App.fType == "odt")
                     {
                         strWord = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                   where files.EndsWith(".odt")
+                                   where files.ToLower().EndsWith(".odt")
                                    select files).ToArray();
                         strFiles = new String[strWord.Length];
                         strWord.CopyTo(strFiles, 0);
@@ -677,7 +677,7 @@ namespace CalroNex
                     else if (App.fType == "ods")
                     {
                         strWord = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                   where files.EndsWith(".ods")
+                                   where files.ToLower().EndsWith(".ods")
                                    select files).ToArray();
                         strFiles = new String[strWord.Length];
                         strWord.CopyTo(strFiles, 0);
@@ -687,13 +687,13 @@ namespace CalroNex
                     {
                         // The suffixes do not overlap: ".xls" does not match "x.xlsx", ".htm" does
                         // not match ".html", ".doc" does not match ".docx". No file is listed
-                        // twice. EndsWith here is case-sensitive, while convertFiles lowercases
-                        // the extension before matching.
+                        // twice. The path is lowercased before EndsWith, as convertFiles
+                        // lowercases the extension before matching.
                         strExcel2007 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                        where files.EndsWith(".xlsx")
+                                        where files.ToLower().EndsWith(".xlsx")
                                         select files).ToArray();
                         strExcel97 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                      where files.EndsWith(".xls")
+                                      where files.ToLower().EndsWith(".xls")
                                       select files).ToArray();
                         strFiles = new String[strExcel2007.Length + strExcel97.Length];
                         strExcel2007.CopyTo(strFiles, 0);
@@ -703,10 +703,10 @@ namespace CalroNex
                     else if (App.fType == "ppt")
                     {
                         strPPt2007 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                      where files.EndsWith(".pptx")
+                                      where files.ToLower().EndsWith(".pptx")
                                       select files).ToArray();
                         strPPt97 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                    where files.EndsWith(".ppt")
+                                    where files.ToLower().EndsWith(".ppt")
                                     select files).ToArray();
                         strFiles = new String[strPPt2007.Length + strPPt97.Length];
                         strPPt2007.CopyTo(strFiles, 0);
@@ -716,16 +716,16 @@ namespace CalroNex
                     else if (App.fType == "word")
                     {
                         strWord2007 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                       where files.EndsWith(".docx")
+                                       where files.ToLower().EndsWith(".docx")
                                        select files).ToArray();
                         strWord97 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                     where files.EndsWith(".doc")
+                                     where files.ToLower().EndsWith(".doc")
                                      select files).ToArray();
                         string[] strWord99 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                              where files.EndsWith(".rtf")
+                                              where files.ToLower().EndsWith(".rtf")
                                               select files).ToArray();
                         strPdf = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                  where files.EndsWith(".pdf")
+                                  where files.ToLower().EndsWith(".pdf")
                                   select files).ToArray();
                         strFiles = new String[strWord2007.Length + strWord97.Length + strWord99.Length + strPdf.Length];
                         strWord2007.CopyTo(strFiles, 0);
@@ -740,10 +740,10 @@ namespace CalroNex
                     else if (App.fType == "html")
                     {
                         strWord = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                   where files.EndsWith(".html")
+                                   where files.ToLower().EndsWith(".html")
                                    select files).ToArray();
                         string[] stHTMLOldForm = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                                  where files.EndsWith(".htm")
+                                                  where files.ToLower().EndsWith(".htm")
                                                   select files).ToArray();
                         strFiles = new String[strWord.Length + stHTMLOldForm.Length];
                         strWord.CopyTo(strFiles, 0);
@@ -753,7 +753,7 @@ namespace CalroNex
                     else if (App.fType == "csv")
                     {
                         strWord = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                   where files.EndsWith(".csv")
+                                   where files.ToLower().EndsWith(".csv")
                                    select files).ToArray();
                         strFiles = new String[strWord.Length];
                         strWord.CopyTo(strFiles, 0);
@@ -762,7 +762,7 @@ namespace CalroNex
                     else if (App.fType == "srt")
                     {
                         strWord = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                   where files.EndsWith(".srt")
+                                   where files.ToLower().EndsWith(".srt")
                                    select files).ToArray();
                         strFiles = new String[strWord.Length];
                         strWord.CopyTo(strFiles, 0);
@@ -771,7 +771,7 @@ namespace CalroNex
                     else if (App.fType == "xliff")
                     {
                         strcfx = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                  where files.EndsWith(".xml")
+                                  where files.ToLower().EndsWith(".xml")
                                   select files).ToArray();
                         strFiles = new String[strcfx.Length];
                         strcfx.CopyTo(strFiles, 0);
@@ -853,7 +853,7 @@ namespace CalroNex
             if (App.fType == "text")
             {
                 strWord = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                           where files.EndsWith(".txt")
+                           where files.ToLower().EndsWith(".txt")
                            select files).ToArray();
                 strFiles = new String[strWord.Length];
                 strWord.CopyTo(strFiles, 0);
@@ -862,7 +862,7 @@ namespace CalroNex
             else if (App.fType == "odt")
             {
                 strWord = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                           where files.EndsWith(".odt")
+                           where files.ToLower().EndsWith(".odt")
                            select files).ToArray();
                 strFiles = new String[strWord.Length];
                 strWord.CopyTo(strFiles, 0);
@@ -871,7 +871,7 @@ namespace CalroNex
             else if (App.fType == "ods")
             {
                 strWord = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                           where files.EndsWith(".ods")
+                           where files.ToLower().EndsWith(".ods")
                            select files).ToArray();
                 strFiles = new String[strWord.Length];
                 strWord.CopyTo(strFiles, 0);
@@ -880,10 +880,10 @@ namespace CalroNex
             else if (App.fType == "excel")
             {
                 strExcel2007 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                where files.EndsWith(".xlsx")
+                                where files.ToLower().EndsWith(".xlsx")
                                 select files).ToArray();
                 strExcel97 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                              where files.EndsWith(".xls")
+                              where files.ToLower().EndsWith(".xls")
                               select files).ToArray();
 
                 strFiles = new String[strExcel2007.Length + strExcel97.Length];
@@ -895,10 +895,10 @@ namespace CalroNex
             else if (App.fType == "ppt")
             {
                 strPPt2007 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                              where files.EndsWith(".pptx")
+                              where files.ToLower().EndsWith(".pptx")
                               select files).ToArray();
                 strPPt97 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                            where files.EndsWith(".ppt")
+                            where files.ToLower().EndsWith(".ppt")
                             select files).ToArray();
 
                 strFiles = new String[strPPt2007.Length + strPPt97.Length];
@@ -909,16 +909,16 @@ namespace CalroNex
             else if (App.fType == "word")
             {
                 strWord2007 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                               where files.EndsWith(".docx")
+                               where files.ToLower().EndsWith(".docx")
                                select files).ToArray();
                 strWord97 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                             where files.EndsWith(".doc")
+                             where files.ToLower().EndsWith(".doc")
                              select files).ToArray();
                 string[] strWord99 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                      where files.EndsWith(".rtf")
+                                      where files.ToLower().EndsWith(".rtf")
                                       select files).ToArray();
                 strPdf = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                          where files.EndsWith(".pdf")
+                          where files.ToLower().EndsWith(".pdf")
                           select files).ToArray();
                 strFiles = new String[strWord2007.Length + strWord97.Length + strWord99.Length + strPdf.Length];
                 strWord2007.CopyTo(strFiles, 0);
@@ -930,10 +930,10 @@ namespace CalroNex
             else if (App.fType == "html")
             {
                 strWord = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                           where files.EndsWith(".html")
+                           where files.ToLower().EndsWith(".html")
                            select files).ToArray();
                 string[] stHTMLOldForm = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                          where files.EndsWith(".htm")
+                                          where files.ToLower().EndsWith(".htm")
                                           select files).ToArray();
                 strFiles = new String[strWord.Length + stHTMLOldForm.Length];
                 strWord.CopyTo(strFiles, 0);
@@ -943,7 +943,7 @@ namespace CalroNex
             else if (App.fType == "csv")
             {
                 strWord = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                           where files.EndsWith(".csv")
+                           where files.ToLower().EndsWith(".csv")
                            select files).ToArray();
                 strFiles = new String[strWord.Length];
                 strWord.CopyTo(strFiles, 0);
@@ -952,7 +952,7 @@ namespace CalroNex
             else if (App.fType == "srt")
             {
                 strWord = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                           where files.EndsWith(".srt")
+                           where files.ToLower().EndsWith(".srt")
                            select files).ToArray();
                 strFiles = new String[strWord.Length];
                 strWord.CopyTo(strFiles, 0);
@@ -961,10 +961,10 @@ namespace CalroNex
             else if (App.fType == "xliff")
             {
                 strcfx = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                          where files.EndsWith(".xml")
+                          where files.ToLower().EndsWith(".xml")
                           select files).ToArray();
                 string[] strcfx2 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                    where files.EndsWith(".xlf")
+                                    where files.ToLower().EndsWith(".xlf")
                                     select files).ToArray();
 
                 strFiles = strcfx.Concat(strcfx2).ToArray();
