@@ -80,7 +80,7 @@ namespace CalroNex
 
             LoadBanner();
             timerImageChange.IsEnabled = true;
-            AutoUpdaterDotNET.AutoUpdater.Start("http://updates.example/app/AutoUpdate.xml");
+            AutoUpdaterDotNET.AutoUpdater.Start("https://updates.example/app/AutoUpdate.xml");
         }
 
         // When Minimize  button click - minimize the application
