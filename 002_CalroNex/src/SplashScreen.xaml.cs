@@ -85,7 +85,7 @@ namespace CalroNex
                         List<string> dataConvURLList = new List<string>() { "http://service-a.example", "http://service-a.example", "http://service-a.example" };
                         List<string> tranliteratoinURLList = new List<string>() { "http://service-b.example", "http://service-b.example", "http://service-b.example" };
                         List<string> translationURLList = new List<string>() { "https://service-c.example", "https://service-c.example", "https://service-c.example" };
-                        // Up to 10 random tries. If none resolves, the worker is never started.
+                        // Up to 10 random tries. If none resolves, the program ends with a message.
                         for (i=0;i<10;i++)
                         {
                             // Next(0, 2) yields 0 or 1, since the upper bound is exclusive.
@@ -101,6 +101,19 @@ namespace CalroNex
                                 backgroundWorker1.RunWorkerAsync();
                                 break;
                             }
+                        }
+                        if (i == 10)
+                        {
+                            MessageBox.Show("The Conversion Server Is Not Reachable. Please Try Again Later.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                            this.Dispatcher.Invoke(
+                                           System.Windows.Threading.DispatcherPriority.Normal,
+                                           new Action(
+                                               delegate()
+                                               {
+                                                   Close();
+                                                   App.Current.Shutdown();
+                                               }
+                                           ));
                         }
                     }
                     else
