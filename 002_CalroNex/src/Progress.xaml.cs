@@ -164,6 +164,9 @@ namespace CalroNex
                                         {
                                             progressBar1.Value = App.ProgressValue;
                                         }
+                                        // The loop runs on the UI thread: lets the window repaint
+                                        // and take clicks (Cancel ends the loop) between polls.
+                                        this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new System.Action(delegate() { }));
                                         System.Threading.Thread.Sleep(100);
                                     }
                                     if (App.status == "Conversion complete")
