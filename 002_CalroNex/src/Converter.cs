@@ -273,6 +273,7 @@ namespace CalroNex
                 else
                 {                  
                     sb.Append(strSegment);
+                    sb.Append("$=$");
                     strConv = sb.ToString();                    
                     sb = new StringBuilder();                    
                     r += strConv;
