@@ -352,8 +352,8 @@ namespace CalroNex
                                   
                                 // Once the buffer reaches 20000 characters, the batch built so far
                                 // is stored in s1. The current segment is appended again to start
-                                // the next batch.
-                                if (strlen >= 20000)
+                                // the next batch. A segment alone in the buffer stays there.
+                                if (strlen >= 20000 && strlen > strSegment.Length)
                                 {
                                     int strSegmentlen = strSegment.Length;
                                     int removeIndex = sb.Length - strSegment.Length;
