@@ -367,7 +367,7 @@ namespace CalroNex
                                 // A batch closes at 500 non-empty segments. SegmentCounter
                                 // restarts at 0 while Segcount keeps the running total; the
                                 // final-flush check below relies on that total.
-                                if (SegmentCounter == 500 && strlen < 20000)
+                                if (SegmentCounter == 500)
                                 {
                                     countSegment++;
                                     Segcount = Segcount + SegmentCounter;
