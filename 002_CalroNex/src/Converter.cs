@@ -318,9 +318,9 @@ namespace CalroNex
             string[] arrSegments;
             string[] Seperator = { "$=$" };
             // Empty entries are kept by this split but skipped in the loop below. They do not
-            // advance SegmentCounter, so the counter only matches Length - 1 when the text has no
-            // empty segments other than the trailing one.
+            // advance SegmentCounter, so option 3's final flush counts the non-empty segments.
             arrSegments = originalData.Split(Seperator, StringSplitOptions.None);
+            int nonEmptyCount = arrSegments.Count(s => s != "");
             List<string> s1 = new List<string>();
             int counter = 0;
             int SegmentCounter = 0;
@@ -378,10 +378,11 @@ namespace CalroNex
                                 // This final flush sends every batch collected in s1 through
                                 // TransfileReq in one call and concatenates the per-batch results
                                 // into r in order.
-                                if (SegmentCounter == arrSegments.Length || SegmentCounter ==  arrSegments.Length-1  || Segcount + SegmentCounter == arrSegments.Length-1)
+                                if (Segcount + SegmentCounter == nonEmptyCount)
                                 {
                                    
-                                    s1.Add(sb.ToString());
+                                    if (sb.Length > 0)
+                                        s1.Add(sb.ToString());
                                     foreach (string res in TransfileReq(s1, "", ""))
                                     {
                                         if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
