@@ -605,7 +605,7 @@ namespace CalroNex
 
         /// <summary>
         /// Posts form fields to the leveraging service and returns the first "(^)"-delimited piece
-        /// of its "response", or null on failure.
+        /// of its "response", or the sText value (paramVal[1]) unchanged on failure.
         /// </summary>
         public string Leverage(string[] paramName,string[] paramVal)
         {
@@ -655,7 +655,7 @@ namespace CalroNex
                     // The service returns JSON with a "response" string. It is split on "(^)" with
                     // empty pieces removed, and only the first piece is kept. For example,
                     // "abc(^)def" gives "abc". A missing or empty response throws inside the try,
-                    // and null is returned.
+                    // and the text sent is returned.
                     var tranString = ((string)JObject.Parse(responseText)["response"]).Split(new[] { "(^)" }, StringSplitOptions.RemoveEmptyEntries)[0];
 
                     result = tranString;
@@ -664,6 +664,9 @@ namespace CalroNex
             catch (Exception ex)
             {
                 System.Console.WriteLine(ex.Message);
+                // As in ConvertReq, a failed request gives back the text sent, so the batch keeps
+                // its place and its "$=$" markers in the output.
+                result = paramVal[1];
             }
 
             return result;
@@ -899,7 +902,8 @@ namespace CalroNex
 
         /// <summary>
         /// Sends each batch to Leverage and returns one result per batch, in order. An entry is
-        /// null where Leverage failed. Any conversionOption other than 3 returns an empty list.
+        /// the batch text unchanged where Leverage failed. Any conversionOption other than 3
+        /// returns an empty list.
         /// </summary>
         public List<string> TransfileReq(List<string> strToConvert_List,string strFontType,string strScript)
         {
