@@ -57,6 +57,9 @@ namespace CalroNex
                     return;
                 }
 
+                // A second file on the same instance starts collecting again from nothing.
+                status = "convert";
+                DataString.Clear();
                 string contents = System.IO.File.ReadAllText(inputFile);
                 string output = "";
                 mshtml.IHTMLDocument2 htmlDocument = new mshtml.HTMLDocumentClass() as mshtml.IHTMLDocument2;

@@ -54,8 +54,10 @@ namespace CalroNex
 
                 App.reader = new StreamReader(inputFile, System.Text.Encoding.Default, true);
 
-                // On a parse error parseHTML returns an empty string, and that empty string is
-                // what gets written.
+                // A second file on the same instance starts collecting again from nothing.
+                orig_data = "";
+                status = "convert";
+                // On a parse error parseHTML rethrows, so nothing is written.
                 path2 = parseHTML(ref inputFile, "UTF8");
 
 
@@ -238,8 +240,7 @@ namespace CalroNex
                 string data = (element.nodeValue).ToString();
                 if (data != null)
                 {
-                    // orig_data is not reset between calls, so text from an earlier file on the
-                    // same instance stays in the request.
+                    // convertFile resets orig_data, so only this file's text is in the request.
                     orig_data += data + "$=$";
                 }
             }
