@@ -113,7 +113,7 @@ namespace CalroNex
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message + "\n" + ex.StackTrace, "Error #3", MessageBoxButton.OK, MessageBoxImage.Error);
-                return path2;
+                throw;
             }
 
         }
