@@ -250,13 +250,13 @@ namespace CalroNex
             string data = (element.nodeValue).ToString();
             if (data != null)
             {
-                // Scans every pair and skips empty pieces. nodeValue is re-read on each step, so
-                // after one replacement the later pairs are compared with the converted text.
+                // Scans every pair and skips empty pieces. Each pair is compared with the node's
+                // original text, so a converted text is never matched and replaced again.
                 for (int i = 0; i < orig_data_arr.Length && i < con_data.Length; i++)
                 {
                     if (!string.IsNullOrEmpty(orig_data_arr[i]) && !string.IsNullOrEmpty(con_data[i]))
                     {
-                        if (orig_data_arr[i] == (element.nodeValue).ToString())
+                        if (orig_data_arr[i] == data)
                         {
                             element.nodeValue = con_data[i];
                         }
