@@ -184,8 +184,11 @@ namespace CalroNex
                     // A WebException ends the whole application after the message, not just this
                     // conversion.
                     MessageBox.Show("Please Check Your Internet Connection. Error #26", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                    App.mn.Close();
-                    Application.Current.Shutdown();
+                    Application.Current.Dispatcher.Invoke(new Action(delegate ()
+                    {
+                        App.mn.Close();
+                        Application.Current.Shutdown();
+                    }));
                 }
                 catch (Exception)
                 {

@@ -159,7 +159,10 @@ namespace CalroNex
             catch (System.Net.WebException)
             {
                 MessageBox.Show("Please Check Your Internet Connection. Error #17", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
-                App.mn.Close();
+                Application.Current.Dispatcher.Invoke(new Action(delegate ()
+                {
+                    App.mn.Close();
+                }));
             }
             catch (Exception)
             {

@@ -197,8 +197,11 @@ namespace CalroNex
             {
                 MessageBox.Show("Please Check Your Internet Connection. Error #23", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 // A network failure ends the whole application, not just this file.
-                App.mn.Close();
-                System.Windows.Application.Current.Shutdown();
+                System.Windows.Application.Current.Dispatcher.Invoke(new Action(delegate ()
+                {
+                    App.mn.Close();
+                    System.Windows.Application.Current.Shutdown();
+                }));
             }
             catch (Exception ex)
             {

@@ -67,8 +67,11 @@ namespace CalroNex
             catch (System.Net.WebException webEx)
             {
                 MessageBox.Show(webEx.Message + ". Please Check Your Internet Connection. ", "GIST Data Converter", MessageBoxButton.OK, MessageBoxImage.Error);
-                App.mn.Close();
-                System.Windows.Application.Current.Shutdown();
+                System.Windows.Application.Current.Dispatcher.Invoke(new Action(delegate ()
+                {
+                    App.mn.Close();
+                    System.Windows.Application.Current.Shutdown();
+                }));
             }
             catch (Exception ex)
             {

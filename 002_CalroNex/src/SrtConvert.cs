@@ -154,8 +154,11 @@ namespace CalroNex
             catch (System.Net.WebException)
             {
                 System.Windows.MessageBox.Show("Please Check Your Internet Connection. Error #5", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                App.mn.Close();
-                System.Windows.Application.Current.Shutdown();
+                System.Windows.Application.Current.Dispatcher.Invoke(new Action(delegate ()
+                {
+                    App.mn.Close();
+                    System.Windows.Application.Current.Shutdown();
+                }));
 
             }
             catch (System.FormatException ex)

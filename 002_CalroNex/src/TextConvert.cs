@@ -154,8 +154,11 @@ namespace CalroNex
                 // A network failure ends the application: the main window is closed and the
                 // application is shut down.
                 MessageBox.Show("Please Check Your Internet Connection. Error #5", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                App.mn.Close();
-                Application.Current.Shutdown();
+                Application.Current.Dispatcher.Invoke(new Action(delegate ()
+                {
+                    App.mn.Close();
+                    Application.Current.Shutdown();
+                }));
 
             }
             catch (Exception e)

@@ -206,8 +206,11 @@ namespace CalroNex
             catch (System.Net.WebException)
             {
                 MessageBox.Show("Please Check Your Internet Connection. Error #5", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                App.mn.Close();
-                Application.Current.Shutdown();
+                Application.Current.Dispatcher.Invoke(new Action(delegate ()
+                {
+                    App.mn.Close();
+                    Application.Current.Shutdown();
+                }));
 
             }
             catch (Exception e)
