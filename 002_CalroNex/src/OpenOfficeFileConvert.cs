@@ -226,6 +226,10 @@ namespace CalroNex
 
                 if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
                 {
+                    if (System.IO.Directory.Exists(App.OutputDir + @"\ODF File Temp Folder"))
+                    {
+                        System.IO.Directory.Delete(App.OutputDir + @"\ODF File Temp Folder", true);
+                    }
                     return;
                 }
 
@@ -357,6 +361,12 @@ namespace CalroNex
             // The trailing separator keeps a sibling folder whose name only starts with the same
             // text from passing the prefix test.
             string basePath = Path.GetFullPath(extractDir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            // A folder left by an earlier run that stopped before packing is removed, so its
+            // files are neither in the way of extraction nor taken for this document's.
+            if (Directory.Exists(extractDir))
+            {
+                Directory.Delete(extractDir, true);
+            }
             using (ZipFile zip = ZipFile.Read(inputFile))
             {
                 // Every entry is checked before any is extracted, so a rejected archive writes
@@ -381,6 +391,8 @@ namespace CalroNex
         {
             if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending == true)
             {
+                dir = new DirectoryInfo(App.OutputDir + @"\ODF File Temp Folder");
+                dir.Delete(true);
                 return;
             }
             string fileName = "";
