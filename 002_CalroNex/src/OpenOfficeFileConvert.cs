@@ -440,11 +440,11 @@ namespace CalroNex
             }
             catch (Exception)
             {
-
+                var Box = MessageBox.Show("Error in operation. Error #29", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             // The temp folder is removed even when packing failed, because exceptions above are
-            // swallowed. A cancellation caught at the top of this method returns before reaching
-            // this point.
+            // reported and not thrown. A cancellation caught at the top of this method removes it
+            // there.
             if (System.IO.Directory.Exists(App.OutputDir + @"\ODF File Temp Folder"))
             {
                 dir = new DirectoryInfo(App.OutputDir + @"\ODF File Temp Folder");
