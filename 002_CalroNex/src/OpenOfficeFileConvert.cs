@@ -253,17 +253,12 @@ namespace CalroNex
                             break;
                         }
 
+                        // An empty child is not sent: SplitRequest drops empty segments and the
+                        // write-back loop skips it, which keeps the indices aligned.
                         if (!String.IsNullOrEmpty(item.InnerText))
                         {
                             xChildNodesLevel2 = item.ChildNodes;
                             ParseNodesToGetData();
-                        }
-                        else
-                        {
-                            // An empty child still contributes an empty segment followed by the
-                            // delimiter.
-                            cnt++;
-                            DataString.Append(item.InnerText + "$=$");
                         }
 
 
@@ -453,8 +448,8 @@ namespace CalroNex
         }
 
         /// <summary>
-        /// Appends the text of every leaf under xChildNodesLevel2, depth first, increasing cnt once
-        /// per segment.
+        /// Appends the text of every non-empty leaf under xChildNodesLevel2, depth first, increasing
+        /// cnt once per segment.
         /// </summary>
         private void ParseNodesToGetData()
         {
@@ -486,10 +481,10 @@ namespace CalroNex
                     cnt++;
                     DataString.Append(node.Value + "$=$");
                 }
-                else
+                else if (!String.IsNullOrEmpty(node.InnerText))
                 {
-                    // A leaf that is not a text node, such as an empty element, adds its
-                    // InnerText, which may be empty.
+                    // A leaf that is not a text node adds its InnerText. An empty one, such as
+                    // text:s or text:tab, is not sent, as SplitRequest drops empty segments.
                     cnt++;
                     DataString.Append(node.InnerText + "$=$");
                 }
@@ -527,7 +522,7 @@ namespace CalroNex
                     node.Value = con_data[cnt];
                     cnt++;
                 }
-                else
+                else if (!String.IsNullOrEmpty(node.InnerText))
                 {
                     node.InnerText = con_data[cnt];
                     cnt++;
