@@ -275,7 +275,7 @@ namespace CalroNex
                         break;
                     }
 
-                    string chr = con_data[i].Substring(con_data[i].Length - 1, 1);
+                    string chr = con_data[i].Length == 0 ? "" : con_data[i].Substring(con_data[i].Length - 1, 1);
                     if (chr == "0")
                     {
                         con_data[i] = con_data[i].Substring(0, con_data[i].LastIndexOf('0')).Replace("\\r", "\r");
