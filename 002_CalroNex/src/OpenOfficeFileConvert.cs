@@ -128,7 +128,7 @@ namespace CalroNex
                         {
                             con_data[i] = con_data[i].Substring(0, con_data[i].LastIndexOf('6')).Replace("\\r", "\r");
                         }
-                        else if (con_data[i].Contains("8"))
+                        else if (chr == "8")
                         {
                             con_data[i] = con_data[i].Substring(0, con_data[i].LastIndexOf('8')).Replace("\\r", "\r");
                         }
@@ -288,7 +288,7 @@ namespace CalroNex
                     {
                         con_data[i] = con_data[i].Substring(0, con_data[i].LastIndexOf('6')).Replace("\\r", "\r");
                     }
-                    else if (con_data[i].Contains("8"))
+                    else if (chr == "8")
                     {
                         con_data[i] = con_data[i].Substring(0, con_data[i].LastIndexOf('8')).Replace("\\r", "\r");
                     }
