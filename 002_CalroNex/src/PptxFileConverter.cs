@@ -173,13 +173,17 @@ namespace CalroNex
                                     if (!App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                                     {
                                         // The whole point text is the key, and the translation is
-                                        // written into the first run of the first paragraph. A
+                                        // written into its first text; the other texts of the point
+                                        // are emptied, as the translation stands for them too. A
                                         // point with no text body throws and is skipped by the
                                         // empty catch.
                                         if (Data.ContainsKey(pt.InnerText))
                                         {
                                             Data.TryGetValue(pt.InnerText, out translation_value);
-                                            pt.TextBody.GetFirstChild<DocumentFormat.OpenXml.Drawing.Paragraph>().GetFirstChild<DocumentFormat.OpenXml.Drawing.Run>().GetFirstChild<DocumentFormat.OpenXml.Drawing.Text>().Text = translation_value;
+                                            List<DocumentFormat.OpenXml.Drawing.Text> ptTexts = pt.TextBody.Descendants<DocumentFormat.OpenXml.Drawing.Text>().ToList();
+                                            ptTexts[0].Text = translation_value;
+                                            for (int k = 1; k < ptTexts.Count; k++)
+                                                ptTexts[k].Text = "";
                                             current_count++;
                                             if (current_count != 0)
                                             {
