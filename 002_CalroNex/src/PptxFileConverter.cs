@@ -44,10 +44,10 @@ namespace CalroNex
                 string translation_value = "";
                 App.ProgressValue = 0;
                 App.ProgressMax = 0;
-                // Only a name ending in lowercase "ppt" takes this path; ".pptx" ends in "x" and
-                // is copied as is. Legacy files must be resaved as Open XML because
+                // Only a name ending in "ppt", in any case, takes this path; ".pptx" ends in "x"
+                // and is copied as is. Legacy files must be resaved as Open XML because
                 // PresentationDocument cannot open them.
-                if (inputFile.EndsWith("ppt"))
+                if (inputFile.EndsWith("ppt", StringComparison.OrdinalIgnoreCase))
                 {
                     Microsoft.Office.Interop.PowerPoint.Application PowerPoint_App = new Microsoft.Office.Interop.PowerPoint.Application();
                     // The three msoFalse flags open the file writable, with its own name and
