@@ -347,10 +347,12 @@ namespace CalroNex
         /// </summary>
         public void setFont(string outputfile)
         {
-            Microsoft.Office.Interop.PowerPoint.Application PowerPoint_App = new Microsoft.Office.Interop.PowerPoint.Application();
-            Microsoft.Office.Interop.PowerPoint._Presentation presentation = PowerPoint_App.Presentations.Open(outputfile, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse);
+            Microsoft.Office.Interop.PowerPoint.Application PowerPoint_App = null;
+            Microsoft.Office.Interop.PowerPoint._Presentation presentation = null;
             try
             {
+                PowerPoint_App = new Microsoft.Office.Interop.PowerPoint.Application();
+                presentation = PowerPoint_App.Presentations.Open(outputfile, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse);
                 // A return inside try still runs the finally block, so PowerPoint is always closed
                 // and quit.
                 if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
@@ -405,13 +407,17 @@ namespace CalroNex
             }
             catch
             {
-                // Any other error is dropped silently; the finally block still closes PowerPoint.
+                // Any other error skips the save and is reported; the finally block still closes
+                // PowerPoint.
+                System.Windows.Forms.MessageBox.Show("Error in operation. Error #20", "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
                 return;
             }
             finally
             {
-                presentation.Close();
-                PowerPoint_App.Quit();
+                if (presentation != null)
+                    presentation.Close();
+                if (PowerPoint_App != null)
+                    PowerPoint_App.Quit();
                 releaseComObject(presentation);
                 releaseComObject(PowerPoint_App);
             }
