@@ -145,9 +145,10 @@ namespace CalroNex
                             return;
                         }
 
-                        // The loop goes on only while this call reports a value greater than 1. A
-                        // skipped piece (by a hyperlink or an exception) is judged by the value
-                        // from its own MoveEndUntil.
+                        // The loop goes on only while this call reports that the end moved (a
+                        // one-character word moves it by 1), so it stops at the end of the
+                        // document. A skipped piece (by a hyperlink or an exception) is judged by
+                        // the value from its own MoveEndUntil.
                         typeOfEnd = range.MoveEndUntil(ref Delimiter, ref Count);
 
                         // When the range is inside a table, the whole table is stepped over,
@@ -212,7 +213,7 @@ namespace CalroNex
                     {
                     }
                 }
-                while (typeOfEnd > 1);
+                while (typeOfEnd > 0);
 
                 // Word collections are 1-based, so the loops over tables, rows and cells run from
                 // 1 to Count inclusive.
@@ -246,7 +247,7 @@ namespace CalroNex
                                 cell = cells[c];
                                 // The cell's range is moved down to its start, and the same
                                 // piece-by-piece loop as for the body text is then run inside the
-                                // cell.
+                                // cell, up to the cell's end.
                                 range = cell.Range;
                                 end = range.End;
                                 range.End = range.Start;
@@ -301,7 +302,7 @@ namespace CalroNex
 
                                     }
                                 }
-                                while (typeOfEnd > 1);
+                                while (typeOfEnd > 0 && range.Start < end);
 
                             }
                         }
