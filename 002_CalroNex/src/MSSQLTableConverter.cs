@@ -954,10 +954,12 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                 }
                 // The key uses the field lowerLimit, which Convert sets to the batch start before
                 // calling. Row i of this batch therefore updates key lowerLimit + i, and
-                // unicode_data[col][i] must come from the same batch's getData.
+                // unicode_data[col][i] must come from the same batch's getData, which reads the
+                // rows in key order.
                 sqlQuery_u += " where CUST_PK_SELLAZA = " + (i + lowerLimit);
                 cmd.CommandText = sqlQuery_u;
-                success = DatabaseHandler.ExecuteNonQuery(cmd);
+                // A failed row leaves the batch failed, whatever the later rows return.
+                success = DatabaseHandler.ExecuteNonQuery(cmd) && success;
                
                 App.ProgressValue++;
                 if (App.ProgressValue % 1 == 0)
