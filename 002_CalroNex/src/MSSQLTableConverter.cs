@@ -813,7 +813,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
             }
         }
         sql += " from " + QuoteIdentifier(App.conversionInfo.NewTableName);
-            sql+= " where CUST_PK_SELLAZA >= "+DSlowerLimit+" AND CUST_PK_SELLAZA <= "+DSupperLimit;
+            sql+= " where CUST_PK_SELLAZA >= "+DSlowerLimit+" AND CUST_PK_SELLAZA <= "+DSupperLimit+" order by CUST_PK_SELLAZA";
         try
         {
             String connStr = App.connectionInfo.ConnectionString;
