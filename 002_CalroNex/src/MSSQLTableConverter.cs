@@ -572,6 +572,10 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                     addColumnCmd += QuoteIdentifier(App.conversionInfo.ColumnsToConvertNew[col].Name) + " " + data_type;
                     objCom1.CommandText = addColumnCmd;
                     success =DatabaseHandler.ExecuteNonQuery(objCom1);
+                    if (!success)
+                        {
+                        break;
+                        }
                     }
                 catch (Exception ex)
                     {

@@ -384,8 +384,12 @@ namespace CalroNex
                     sqlCmdText += addColumnCmd;
 
                     objCom1.CommandText = sqlCmdText;
-                    // success reflects only the last column's MODIFY.
+                    // A failed MODIFY stops the loop, so success is false if any column failed.
                     success = DatabaseHandler.ExecuteNonQueryMySQL(objCom1);
+                    if (!success)
+                    {
+                        break;
+                    }
                 }
                 catch (Exception ex)
                 {
