@@ -429,8 +429,9 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
             data_type = ModifyDatatype(col);
             List<String> columns = new List<string>();
 
-            // Option 2 prefixes "Unicode_", and option 3 keeps the source name and returns true at
-            // once, before any ALTER or UPDATE runs. Any other option prefixes the locale.
+            // Option 2 prefixes "Unicode_", and option 3 keeps the source name of every column and
+            // returns true after the loop, before any ALTER or UPDATE runs. Any other option
+            // prefixes the locale.
             if (App.conversionInfo.conversionOption == 2)
                 {
                 App.conversionInfo.ColumnsToConvertNew[col].Name = "Unicode_" + App.conversionInfo.ColumnsToConvert[col].Name;
@@ -438,7 +439,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
             else if (App.conversionInfo.conversionOption == 3)
                 {
                 App.conversionInfo.ColumnsToConvertNew[col].Name = App.conversionInfo.ColumnsToConvert[col].Name;
-                return true;
+                continue;
                 }
             else
                 {
@@ -514,6 +515,10 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
             addColumnCmd += AddColumnsQuery(col, data_type);
             copyCmd += CopyColumnDataQuery(col);
 
+            }
+        if (App.conversionInfo.conversionOption == 3)
+            {
+            return true;
             }
         try
             {

@@ -259,12 +259,12 @@ namespace CalroNex
                 }
                 else
                 {
-                    // Option 3 reuses the source name and returns at once. No columns are added or
-                    // copied, and only the first column's name is set.
+                    // Option 3 reuses the source name of every column and returns true after the
+                    // loop. No columns are added or copied.
                     if(App.conversionInfo.conversionOption == 3)
                     {
                         App.conversionInfo.ColumnsToConvertNew[i].Name =App.conversionInfo.ColumnsToConvert[i].Name;
-                        return true;
+                        continue;
                     }
                    
                     App.conversionInfo.ColumnsToConvertNew[i].Name =App.conversionInfo.locale+"_"+ App.conversionInfo.ColumnsToConvert[i].Name;
@@ -328,6 +328,10 @@ namespace CalroNex
                 addColumnCmd += AddColumnsQuery(i,dataType);
                 copyCmd += CopyColumnDataQuery(i);
 
+            }
+            if (App.conversionInfo.conversionOption == 3)
+            {
+                return true;
             }
 
             try
