@@ -264,8 +264,12 @@ class MSSQLTableConverter
                 objCom1.CommandText = "Alter Table " + QuoteIdentifier(App.conversionInfo.NewTableName) + " Add " + QuoteIdentifier("CopyOf" + identityCol) + " int";
                 success = DatabaseHandler.ExecuteNonQuery(objCom1);
                 objCom1.CommandText = "Update " + QuoteIdentifier(App.conversionInfo.NewTableName) + " set " + QuoteIdentifier("CopyOf" + identityCol) + " =" + QuoteIdentifier(identityCol);
-                success = false;
-                success = DatabaseHandler.ExecuteNonQuery(objCom1);
+                success = success && DatabaseHandler.ExecuteNonQuery(objCom1);
+                // The identity column is dropped only once its values are in the copy column.
+                if (!success)
+                    {
+                    return false;
+                    }
                 objCom1.CommandText = "Alter Table  " + QuoteIdentifier(App.conversionInfo.NewTableName) + "  Drop column " + QuoteIdentifier(identityCol);
                 success = false;
                 success =DatabaseHandler.ExecuteNonQuery(objCom1);
