@@ -109,6 +109,11 @@ class MSSQLTableConverter
 
                 int rowSize = 200000;
                 int rowCount = getCountRow();
+                if (rowCount < 0)
+                    {
+                    success = false;
+                    return success;
+                    }
                 App.noOfRecords = rowCount;
                 // Each row is counted twice, once when read in getData and once when written in
                 // AddData. The maximum is therefore twice the rows.
@@ -172,8 +177,8 @@ class MSSQLTableConverter
     public int getCountRow()
     {
         // MAX of the identity key stands in for the row count, because the keys are numbered 1..n
-        // just after AddPKColumn. On an empty table MAX is NULL, int.Parse fails, and 0 is
-        // returned, so Convert runs no batches.
+        // just after AddPKColumn. On an empty table MAX is NULL and 0 is returned, so Convert runs
+        // no batches. A failed query, e.g. with no CUST_PK_SELLAZA column, returns -1.
         string sql = "SELECT MAX(CUST_PK_SELLAZA) FROM " + QuoteIdentifier(App.conversionInfo.NewTableName);
         string connectionString = App.connectionInfo.ConnectionString;
         int final = 0;
@@ -183,11 +188,15 @@ class MSSQLTableConverter
         try
             {
                 conn.Open();
-                final = int.Parse(cmd.ExecuteScalar().ToString());
+                object max = cmd.ExecuteScalar();
+                if (max != DBNull.Value)
+                {
+                    final = int.Parse(max.ToString());
+                }
             }
             catch (Exception ex)
             {
-
+                return -1;
             }
         App.ProgressMax = final * 2;
         return final;
