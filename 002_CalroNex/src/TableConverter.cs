@@ -979,7 +979,7 @@ namespace CalroNex
                             if (singleOriginal != "" || singleOriginal.Trim().Length != 0)
                             {
                                 resultText.Append((singleOriginal));
-                                resultText.Append("$+$");
+                                resultText.Append("$=$");
                             }
                         }
                     }
