@@ -1067,9 +1067,9 @@ namespace CalroNex
                 {
                     MessageBox.Show("Error Code #1: Outer Loop Transition  \n " + e.Message);
                     con_1.Close();
-                    con_2.Close();
                 }
             }
+            con_2.Close();
             App.status = "Conversion complete";
             App.ProgressValue = value;
             App.ObjPageObjects.ObjProgress.lblProgress.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
@@ -1307,7 +1307,6 @@ namespace CalroNex
                 catch (Exception e)
                 {
                     MessageBox.Show("Error Code #1: Outer Loop Transition  \n " + e.Message);
-                    con_2.Close();
                     con_1.Close();
                 }
             }
