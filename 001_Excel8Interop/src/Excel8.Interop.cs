@@ -4,7 +4,7 @@ namespace Excel8.Interop
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [ComImport, TypeLibType(4112), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), Guid("0002441B-0000-0000-C000-000000000046")]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDispatchable), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), Guid("0002441B-0000-0000-C000-000000000046")]
     public interface RefreshEvents
     {
         /// <summary>
