@@ -24,11 +24,6 @@ namespace Excel8.Interop
     /// </summary>
     [ComVisible(false)]
     public delegate void RefreshEvents_BeforeRefreshEventHandler([In] ref bool Cancel);
-}
-namespace Excel8.Interop
-{
-    using System;
-    using System.Runtime.InteropServices;
 
     /// <summary>
     /// new Application() starts Excel through ApplicationClass, the CLSID of Excel.Application.
