@@ -5,7 +5,12 @@ namespace Excel8.Interop
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// /// The Microsoft Office Excel 97 Object Library ///  ///  guid: {00020813-0000-0000-C000-000000000046} ///  ///  resource format: TLB ///  ///  library_name: Excel8.Interop ///  library_version: 9 ///  library_lcid: 0 ///
+    /// The Microsoft Office Excel 97 Object Library
+    /// guid: {00020813-0000-0000-C000-000000000046}
+    /// resource format: TLB
+    /// library_name: Excel8.Interop
+    /// library_version: 9
+    /// library_lcid: 0
     /// </summary>
     [ComImport, Guid("0002084D-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Font
