@@ -642,20 +642,20 @@ namespace ISMLite
                 var LangMN = from val in LangMNlist
                              where val.Value == strCurLang
                              select val.Key;
-                foreach (var var in LangMN)
+                foreach (var strMN in LangMN)
                 {
                     // Inscript has no layout DLL, so the DLL name is cleared.
                     ISMStruct.cstrKbdDllName = null;
                     // Mnemonics whose file names do not follow the usual pattern; others give
                     // lowercase mnemonic + "0kbd32.lin", for example "HI" gives "hi0kbd32.lin".
-                    if (var.ToString().Equals("UR"))
+                    if (strMN.ToString().Equals("UR"))
                         ISMStruct.cstrKbdTypName = "ud0kbd32.lin";
-                    else if (var.ToString().Equals("SN"))
+                    else if (strMN.ToString().Equals("SN"))
                         ISMStruct.cstrKbdTypName = "sndv0kbd32.lin";
-                    else if (var.ToString().Equals("SND"))
+                    else if (strMN.ToString().Equals("SND"))
                         ISMStruct.cstrKbdTypName = "snd0kbd32.lin";
                     else
-                        ISMStruct.cstrKbdTypName = var.ToString().ToLower() + "0kbd32.lin";
+                        ISMStruct.cstrKbdTypName = strMN.ToString().ToLower() + "0kbd32.lin";
                 }
             }
 
@@ -954,9 +954,9 @@ namespace ISMLite
                          select val.Value;
             // Selecting the saved language fires LangCmbBox_SelectionChanged, which applies the
             // language to the driver at startup.
-            foreach (var var in LangMN)
+            foreach (var strLangName in LangMN)
             {
-                LangCmbBox.SelectedItem = var.ToString();
+                LangCmbBox.SelectedItem = strLangName.ToString();
             }
         }        
         #endregion
@@ -1047,13 +1047,13 @@ namespace ISMLite
             var LangMN = from val in LangMNlist
                          where val.Value == strCurLang
                          select val.Key;
-            foreach (var var in LangMN)
+            foreach (var strMN in LangMN)
             {
 
                 
                 // Runs once for the matching language; the script mnemonic is set first because
                 // the keyboard lookups below depend on it.
-                ISMStruct.cstrScript = var.ToString();
+                ISMStruct.cstrScript = strMN.ToString();
                 UpdateScriptSettings();
 
                 // Sets IsTyperwriterEnabled from the files present for the new script before the
@@ -1074,14 +1074,14 @@ namespace ISMLite
                 if (ISMStruct.nKeyboard == 0) //Inscript Keyboard layout needs update based on Language..
                 {
                     ISMStruct.cstrKbdDllName = null;
-                    if (var.ToString().Equals("UR"))
+                    if (strMN.ToString().Equals("UR"))
                         ISMStruct.cstrKbdTypName = "ud0kbd32.lin";
-                    else if (var.ToString().Equals("SN"))
+                    else if (strMN.ToString().Equals("SN"))
                         ISMStruct.cstrKbdTypName = "sndv0kbd32.lin";
-                    else if (var.ToString().Equals("SND"))
+                    else if (strMN.ToString().Equals("SND"))
                         ISMStruct.cstrKbdTypName = "snd0kbd32.lin";
                     else
-                        ISMStruct.cstrKbdTypName = var.ToString().ToLower() + "0kbd32.lin";
+                        ISMStruct.cstrKbdTypName = strMN.ToString().ToLower() + "0kbd32.lin";
                     InscriptMenuItem.IsChecked = true;
                     EasyPhoneticMenuItem.IsChecked = false;
                 }
