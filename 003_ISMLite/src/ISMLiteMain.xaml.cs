@@ -648,14 +648,14 @@ namespace ISMLite
                     ISMStruct.cstrKbdDllName = null;
                     // Mnemonics whose file names do not follow the usual pattern; others give
                     // lowercase mnemonic + "0kbd32.lin", for example "HI" gives "hi0kbd32.lin".
-                    if (strMN.ToString().Equals("UR"))
+                    if (strMN.Equals("UR"))
                         ISMStruct.cstrKbdTypName = "ud0kbd32.lin";
-                    else if (strMN.ToString().Equals("SN"))
+                    else if (strMN.Equals("SN"))
                         ISMStruct.cstrKbdTypName = "sndv0kbd32.lin";
-                    else if (strMN.ToString().Equals("SND"))
+                    else if (strMN.Equals("SND"))
                         ISMStruct.cstrKbdTypName = "snd0kbd32.lin";
                     else
-                        ISMStruct.cstrKbdTypName = strMN.ToString().ToLower() + "0kbd32.lin";
+                        ISMStruct.cstrKbdTypName = strMN.ToLower() + "0kbd32.lin";
                 }
             }
 
@@ -885,7 +885,7 @@ namespace ISMLite
 
                 foreach (string val in FirstDllName)
                 {
-                    TyperwriterDLLCmbBox.SelectedItem = val.ToString();
+                    TyperwriterDLLCmbBox.SelectedItem = val;
                 }
 
                 ExpTyperwriterChoices.IsExpanded = true;
@@ -956,7 +956,7 @@ namespace ISMLite
             // language to the driver at startup.
             foreach (var strLangName in LangMN)
             {
-                LangCmbBox.SelectedItem = strLangName.ToString();
+                LangCmbBox.SelectedItem = strLangName;
             }
         }        
         #endregion
@@ -1053,7 +1053,7 @@ namespace ISMLite
                 
                 // Runs once for the matching language; the script mnemonic is set first because
                 // the keyboard lookups below depend on it.
-                ISMStruct.cstrScript = strMN.ToString();
+                ISMStruct.cstrScript = strMN;
                 UpdateScriptSettings();
 
                 // Sets IsTyperwriterEnabled from the files present for the new script before the
@@ -1074,14 +1074,14 @@ namespace ISMLite
                 if (ISMStruct.nKeyboard == 0) //Inscript Keyboard layout needs update based on Language..
                 {
                     ISMStruct.cstrKbdDllName = null;
-                    if (strMN.ToString().Equals("UR"))
+                    if (strMN.Equals("UR"))
                         ISMStruct.cstrKbdTypName = "ud0kbd32.lin";
-                    else if (strMN.ToString().Equals("SN"))
+                    else if (strMN.Equals("SN"))
                         ISMStruct.cstrKbdTypName = "sndv0kbd32.lin";
-                    else if (strMN.ToString().Equals("SND"))
+                    else if (strMN.Equals("SND"))
                         ISMStruct.cstrKbdTypName = "snd0kbd32.lin";
                     else
-                        ISMStruct.cstrKbdTypName = strMN.ToString().ToLower() + "0kbd32.lin";
+                        ISMStruct.cstrKbdTypName = strMN.ToLower() + "0kbd32.lin";
                     InscriptMenuItem.IsChecked = true;
                     EasyPhoneticMenuItem.IsChecked = false;
                 }
