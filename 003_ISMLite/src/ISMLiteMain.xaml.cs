@@ -872,9 +872,9 @@ namespace ISMLite
                     {
                         strFileLoc = ListTyperwriterDLL[firstvalue];
                         ISMStruct.cstrKbdDllName = strFileLoc.Substring(strFileLoc.LastIndexOf(@"\") + 1);
-                        string strtemp = strFileLoc.Substring(strFileLoc.LastIndexOf(@"\") + 1);
+                        string strDllFileName = strFileLoc.Substring(strFileLoc.LastIndexOf(@"\") + 1);
                                             
-                        ISMStruct.cstrKbdTypName = strtemp.Substring(0, strtemp.LastIndexOf(".") + 1) + "lin";
+                        ISMStruct.cstrKbdTypName = strDllFileName.Substring(0, strDllFileName.LastIndexOf(".") + 1) + "lin";
                     }
                 }
                 // Selects the gallery entry whose path contains the current DLL name; setting
@@ -1108,8 +1108,8 @@ namespace ISMLite
                             // re-runs the typewriter handler so the gallery and driver match it.
                             string firstvalue = ListTyperwriterDLL.Values.First();
                             ISMStruct.cstrKbdDllName = firstvalue.Substring(firstvalue.LastIndexOf(@"\") + 1);
-                            string strtemp = firstvalue.Substring(firstvalue.LastIndexOf(@"\") + 1);
-                            ISMStruct.cstrKbdTypName = strtemp.Substring(0, strtemp.LastIndexOf(".") + 1) + "lin";
+                            string strDllFileName = firstvalue.Substring(firstvalue.LastIndexOf(@"\") + 1);
+                            ISMStruct.cstrKbdTypName = strDllFileName.Substring(0, strDllFileName.LastIndexOf(".") + 1) + "lin";
                             ribbonRadioTypewriter.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
 
                         }
@@ -1209,15 +1209,15 @@ namespace ISMLite
             strExePath = strExePath + "KbdFiles\\";
 
 
-            string strTemp = ISMStruct.cstrScript;
+            string strFileScriptMN = ISMStruct.cstrScript;
             // Urdu files carry "UD" in their names, while the mnemonic used elsewhere is "UR".
-            if (strTemp.CompareTo("UR") == 0)
+            if (strFileScriptMN.CompareTo("UR") == 0)
             {
-                strTemp = "UD";
+                strFileScriptMN = "UD";
             }
             // '?' matches exactly one character, so "HI" matches "HI1kbd32.dll" but not
             // "HI12kbd32.dll".
-            filextype = strTemp + @"?kbd32.dll";
+            filextype = strFileScriptMN + @"?kbd32.dll";
             string[] strFileList = Directory.GetFiles(strExePath, filextype);
             if (strFileList.Length == 0)
             {
@@ -1542,8 +1542,8 @@ namespace ISMLite
                 // The DLL name is the file name only, and the .lin name is built from it, for
                 // example "C:\x\HI1kbd32.dll" gives "HI1kbd32.lin".
                 ISMStruct.cstrKbdDllName = strFileLoc.Substring(strFileLoc.LastIndexOf(@"\") + 1);
-                string strtemp = strFileLoc.Substring(strFileLoc.LastIndexOf(@"\") + 1);
-                ISMStruct.cstrKbdTypName = strtemp.Substring(0, strtemp.LastIndexOf(".") + 1) + "lin";
+                string strDllFileName = strFileLoc.Substring(strFileLoc.LastIndexOf(@"\") + 1);
+                ISMStruct.cstrKbdTypName = strDllFileName.Substring(0, strDllFileName.LastIndexOf(".") + 1) + "lin";
             }
             RegistryUpdates.WriteToRegistry(ref ISMStruct, "cstrKbdTypName");
             RegistryUpdates.WriteToRegistry(ref ISMStruct, "cstrKbdDllName");
