@@ -1430,8 +1430,8 @@ namespace ISMLite
                 fltKbdParams.szConverterPath = strKbdDLLPath;
                 // The unmanaged buffers stay alive only until SendMessage returns; SendMessage is
                 // synchronous, so they can be freed right after each send.
-                IntPtr IpcStrPtr_IsmStruct = Marshal.AllocCoTaskMem(Marshal.SizeOf(fltKbdParams));
-                Marshal.StructureToPtr(fltKbdParams, IpcStrPtr_IsmStruct, false);
+                IntPtr IpcStrPtr_FltKbdParams = Marshal.AllocCoTaskMem(Marshal.SizeOf(fltKbdParams));
+                Marshal.StructureToPtr(fltKbdParams, IpcStrPtr_FltKbdParams, false);
 
                 COPYDATASTRUCT cds_kbd;
                 cds_kbd = new COPYDATASTRUCT();
@@ -1439,7 +1439,7 @@ namespace ISMLite
                 // The declared payload size matches the 260-character SizeConst of
                 // szConverterPath.
                 cds_kbd.cbData = 260 ;
-                cds_kbd.lpData = IpcStrPtr_IsmStruct;
+                cds_kbd.lpData = IpcStrPtr_FltKbdParams;
 
                 IntPtr IpcStrPtr_FltKbd = Marshal.AllocCoTaskMem(Marshal.SizeOf(cds_kbd));
                 Marshal.StructureToPtr(cds_kbd, IpcStrPtr_FltKbd, false);
@@ -1448,7 +1448,7 @@ namespace ISMLite
                 // only by order and size, since dwData is always zero.
                 NativeMethods.SendMessage(otherWindow, WM_COPYDATA, IntPtr.Zero, IpcStrPtr_FltKbd);
 
-                Marshal.FreeCoTaskMem(IpcStrPtr_IsmStruct);
+                Marshal.FreeCoTaskMem(IpcStrPtr_FltKbdParams);
                 Marshal.FreeCoTaskMem(IpcStrPtr_FltKbd);
 
 
@@ -1477,36 +1477,36 @@ namespace ISMLite
 
                 // STRUCT_DLL is copied by value here, so the edits below leave ISMStruct untouched
                 // for the later driver and registry calls.
-                STRUCT_DLL IsmStruct = ISMStruct;
+                STRUCT_DLL fltKbdStruct = ISMStruct;
                 // For a custom keyboard the floating keyboard is pointed at the temporary
                 // test_copy.lin made when the custom file was loaded, with no DLL name.
                 if (ISMStruct.nKeyboard == 3)
                 {
-                    IsmStruct.cstrKbdTypName = @"test_copy.lin";
-                    IsmStruct.cstrKbdDllName = @"";
-                    IsmStruct.cstrLangPath = ISMStruct.cstrPath;
+                    fltKbdStruct.cstrKbdTypName = @"test_copy.lin";
+                    fltKbdStruct.cstrKbdDllName = @"";
+                    fltKbdStruct.cstrLangPath = ISMStruct.cstrPath;
                 }
                 else
                 {
                     // Other layouts are given paths relative to the application folder, for
                     // example "EP1KBD32.DLL" becomes "..\Kbdfiles\EP1KBD32.DLL".
-                    IsmStruct.cstrKbdDllName = @"..\Kbdfiles\" + ISMStruct.cstrKbdDllName;
-                    IsmStruct.cstrKbdTypName = @"..\Kbdfiles\" + ISMStruct.cstrKbdTypName;
+                    fltKbdStruct.cstrKbdDllName = @"..\Kbdfiles\" + ISMStruct.cstrKbdDllName;
+                    fltKbdStruct.cstrKbdTypName = @"..\Kbdfiles\" + ISMStruct.cstrKbdTypName;
                 }
                 // Both Sindhi variants get their own script names instead of the registry ScriptMn
                 // value; the same mapping is used when the floating keyboard is started, so the
                 // two places must be changed together.
                 if (g_curScriptMN == "PA" && LangCmbBox.SelectedItem.ToString() == "Sindhi(PA)")
                 {
-                    IsmStruct.cstrScript = "SNDW";
+                    fltKbdStruct.cstrScript = "SNDW";
                 }
                 else if (LangCmbBox.SelectedItem.ToString() == "Sindhi(Dev)")
                 {
-                    IsmStruct.cstrScript = "SNW";
+                    fltKbdStruct.cstrScript = "SNW";
                 }
                 else
                 {
-                    IsmStruct.cstrScript = g_curScriptMN;
+                    fltKbdStruct.cstrScript = g_curScriptMN;
                 }
 
 
@@ -1514,7 +1514,7 @@ namespace ISMLite
                 // name set above change only what the floating keyboard receives, never the driver
                 // state or the registry.
                 IntPtr IpcStrPtr_pathStruct = Marshal.AllocCoTaskMem(Marshal.SizeOf(ISMStruct));
-                Marshal.StructureToPtr(IsmStruct, IpcStrPtr_pathStruct, false);
+                Marshal.StructureToPtr(fltKbdStruct, IpcStrPtr_pathStruct, false);
                 cds_kbd.dwData = IntPtr.Zero;
                 cds_kbd.cbData = 1324;
                 cds_kbd.lpData = IpcStrPtr_pathStruct;
