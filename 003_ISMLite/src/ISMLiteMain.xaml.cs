@@ -990,12 +990,12 @@ namespace ISMLite
                 rib.Label = ismLiteToolsList.ToolsElement.ToolList[nIterator].folder;
                 rib.ToolTip = "Click to open " + rib.Label;
                 string strIconLoc =strToolsPath+ rib.Label + "\\" + ismLiteToolsList.ToolsElement.ToolList[nIterator].Iconname;
-                BitmapImage tempImage = new BitmapImage();
-                tempImage.BeginInit();
-                tempImage.UriSource = new Uri(strIconLoc);
-                tempImage.EndInit();
-                rib.LargeImageSource = tempImage;
-                rib.SmallImageSource = tempImage;
+                BitmapImage iconImage = new BitmapImage();
+                iconImage.BeginInit();
+                iconImage.UriSource = new Uri(strIconLoc);
+                iconImage.EndInit();
+                rib.LargeImageSource = iconImage;
+                rib.SmallImageSource = iconImage;
                 // The Custom layout radio is added only when the tool's folder, exe and icon all
                 // match the configurable keyboard entry.
                 if ((ismLiteToolsList.ToolsElement.ToolList[nIterator].folder.Contains("Configurable keyboard")) &
