@@ -928,12 +928,12 @@ namespace ISMLite
         {
             List<String> strList = new List<String>();
             string strCurLang;
-            string strExePath = Directory.GetCurrentDirectory();
-            strExePath = strExePath + "\\LanguageList.ini";
-            StreamReader strLangMNLangCmBox = new StreamReader(strExePath);
+            string strLangListPath = Directory.GetCurrentDirectory();
+            strLangListPath = strLangListPath + "\\LanguageList.ini";
+            StreamReader langListReader = new StreamReader(strLangListPath);
             // Reads until a line equal to "END"; a file without that line makes ReadLine return
             // null and Split throw. Each line is "MN-Language name", split only at the first '-'.
-            while ((strCurLang = strLangMNLangCmBox.ReadLine()) != "END")
+            while ((strCurLang = langListReader.ReadLine()) != "END")
             {
                 string[] strCurLangSplit = strCurLang.Split(new char[] { '-' }, 2, StringSplitOptions.RemoveEmptyEntries);
                 // "UD" in the list file is stored as "UR", the mnemonic the rest of the code tests
@@ -1202,11 +1202,11 @@ namespace ISMLite
         {
             string filextype;
 
-            string strExePath = Directory.GetCurrentDirectory();
+            string strKbdFilesDir = Directory.GetCurrentDirectory();
 
             // Keyboard files sit in a "KbdFiles" folder beside the working directory.
-            strExePath = strExePath.Substring(0, strExePath.LastIndexOf(@"\") + 1);
-            strExePath = strExePath + "KbdFiles\\";
+            strKbdFilesDir = strKbdFilesDir.Substring(0, strKbdFilesDir.LastIndexOf(@"\") + 1);
+            strKbdFilesDir = strKbdFilesDir + "KbdFiles\\";
 
 
             string strFileScriptMN = ISMStruct.cstrScript;
@@ -1218,7 +1218,7 @@ namespace ISMLite
             // '?' matches exactly one character, so "HI" matches "HI1kbd32.dll" but not
             // "HI12kbd32.dll".
             filextype = strFileScriptMN + @"?kbd32.dll";
-            string[] strFileList = Directory.GetFiles(strExePath, filextype);
+            string[] strFileList = Directory.GetFiles(strKbdFilesDir, filextype);
             if (strFileList.Length == 0)
             {
                 IsTyperwriterEnabled = false;
