@@ -133,16 +133,16 @@ namespace CalroNex
             var sw = Stopwatch.StartNew();
             const string Root = "http://updates.example/download/banner/index";
             const string Ext = ".jpg";
-            var controls = new List<BitmapImage>();
+            var bannerImages = new List<BitmapImage>();
             for (int i = 1; i <= 10; i++)
             {
-                string Image = Root + i.ToString() + Ext;
-                if (!UrlExists(Image))
+                string imageUrl = Root + i.ToString() + Ext;
+                if (!UrlExists(imageUrl))
                     break;
-                controls.Add(new BitmapImage(new Uri(Image)));
+                bannerImages.Add(new BitmapImage(new Uri(imageUrl)));
             }
             Images.Clear();
-            Images.AddRange(controls);
+            Images.AddRange(bannerImages);
             sw.Stop();
         }
         bool UrlExists(string path)
@@ -190,11 +190,11 @@ namespace CalroNex
                 canvas.Visibility = Visibility.Visible;
 
 
-                int newCtrlIndex = CurrentCtrlIndex;
+                int frontCtrlIndex = CurrentCtrlIndex;
                 CurrentCtrlIndex = (CurrentCtrlIndex + 1) % 2;
                 CurrentSourceIndex = (CurrentSourceIndex + 1) % Images.Count;
 
-                Image frontImg = ImageControls[newCtrlIndex];
+                Image frontImg = ImageControls[frontCtrlIndex];
                 Image backImg = ImageControls[CurrentCtrlIndex];
 
                 ImageSource source = Images[CurrentSourceIndex];
