@@ -199,10 +199,10 @@ namespace CalroNex
 
                 ImageSource source = Images[CurrentSourceIndex];
                 backImg.Source = source;
-                TransitionType = TransitionEffects[EffectIndex].ToString(); //Currently changed to use only Fade effect
-                Storyboard fadeOutStoryboard = (Storyboard)this.Resources[string.Format("{0}Out", TransitionType.ToString())];
+                TransitionType = TransitionEffects[EffectIndex]; //Currently changed to use only Fade effect
+                Storyboard fadeOutStoryboard = (Storyboard)this.Resources[string.Format("{0}Out", TransitionType)];
                 fadeOutStoryboard.Clone().Begin(frontImg);
-                Storyboard fadeInStoryboard = (Storyboard)this.Resources[string.Format("{0}In", TransitionType.ToString())];
+                Storyboard fadeInStoryboard = (Storyboard)this.Resources[string.Format("{0}In", TransitionType)];
                 fadeInStoryboard.Begin(backImg);
 
             }
