@@ -90,8 +90,8 @@ namespace CalroNex
                         {
                             // Next(0, 2) yields 0 or 1, since the upper bound is exclusive.
                             int index = r.Next(0, 2);
-                            string fetch = dataConvURLList[index].Remove(0,7);
-                            if (HasConnection(fetch) == true)
+                            string host = dataConvURLList[index].Remove(0,7);
+                            if (HasConnection(host) == true)
                             {
                                 // The same index is used for all three lists, so the three URLs
                                 // come from one server set.
@@ -167,11 +167,11 @@ namespace CalroNex
             }
         }
 
-        public bool HasConnection(string s)
+        public bool HasConnection(string hostName)
         {
             try
             {
-                System.Net.Dns.GetHostEntry(s);
+                System.Net.Dns.GetHostEntry(hostName);
                 return true;
             }
             catch
