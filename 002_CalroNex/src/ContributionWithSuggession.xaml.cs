@@ -145,21 +145,21 @@ namespace CalroNex
         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
         // Get the response.  
-        string voice = null;
+        string result = null;
         try
         {
             // Convert the bytes to a string using UTF8 encoding.
             ServicePointManager.Expect100Continue = false;
             using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
             {
-                voice = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                result = new StreamReader(response.GetResponseStream()).ReadToEnd();
             }
         }
         catch(Exception e)
         {
                 Console.WriteLine(e.Message);
             }
-            return voice;
+            return result;
         }
 
         /// <summary>
@@ -263,21 +263,21 @@ namespace CalroNex
         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
         // Get the response.  
-        string voice = null;
+        string result = null;
         try
         {
             // Convert the bytes to a string using UTF8 encoding.
             ServicePointManager.Expect100Continue = false;
             using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
             {
-                voice = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                result = new StreamReader(response.GetResponseStream()).ReadToEnd();
             }
         }
         catch(Exception e)
         {
                 Console.WriteLine(e.Message);
             }
-            return voice;
+            return result;
         }
 
         private void Button_Suggession(object sender, RoutedEventArgs e)
@@ -300,14 +300,14 @@ namespace CalroNex
         /// </summary>
         public bool SetUserContribution(string strInput, string strOutput)
         {
-            string voice = "false";
+            string result = "false";
             paramName = new String[] { "sText", "sLocale", "tLocale", "delimeter", "mapID", "isMulSugg", "clientID", "tText", "userID", "userPWD", "timeTakenInTranslation", "MTUsed", "initialTranslationFromMT", "Authorization" };
             paramVal = new String[] { strInput, "eng", tLocale, "", "gDocWord", "isMulSugg", "gDocWord", strOutput, App.ObjPageObjects.objlogin.userName, App.ObjPageObjects.objlogin.userPwd, "24", "NA", "", "Bearer "+Login.gAuthorisationToken };
 
             try
             {
-                voice = SetLeverage(paramName, paramVal);
-                if (voice.Contains("0(^)"))
+                result = SetLeverage(paramName, paramVal);
+                if (result.Contains("0(^)"))
                     return true;
                 else
                     return false;
@@ -316,7 +316,7 @@ namespace CalroNex
             {
                 Console.WriteLine(ex.Message.ToString());
             }
-            return Convert.ToBoolean(voice);
+            return Convert.ToBoolean(result);
         }
 
         private void btnHome_Click(object sender, RoutedEventArgs e)
