@@ -169,7 +169,7 @@ namespace CalroNex
         public string getSuggesstion(string strInput)
         {
             string suggestions = "";
-            if (strInput.Trim().ToString() != "")
+            if (strInput.Trim() != "")
             {
                 try
                 {
@@ -190,7 +190,7 @@ namespace CalroNex
 
                     for (int i = 0; i < strResult.Count(); i++)
                     {
-                        if (strResult[i].ToString() != "")
+                        if (strResult[i] != "")
                         {
                             strsuggestions = strsuggestions + strResult[i] + "^";
                         }
@@ -203,16 +203,16 @@ namespace CalroNex
                     // entries are needed for any output.
                     for (int i = 0; i < strMultisuggestions.Count() - 5; i++)
                     {
-                        if (strMultisuggestions[i].ToString().EndsWith("("))
+                        if (strMultisuggestions[i].EndsWith("("))
                         {
-                            strMultisuggestions[i] = strMultisuggestions[i].ToString().TrimEnd('(');
+                            strMultisuggestions[i] = strMultisuggestions[i].TrimEnd('(');
                         }
                         // TrimEnd removes every trailing "(". Line breaks and '$', '%', '&' are
                         // then stripped, and entries that end up blank are skipped.
-                        strMultisuggestions[i] = strMultisuggestions[i].ToString().Replace("\r", "").Replace("\n", "").Replace("$", "").Replace("%", "").Replace("&", "");
-                        if (strMultisuggestions[i].ToString().Trim().Length != 0)
+                        strMultisuggestions[i] = strMultisuggestions[i].Replace("\r", "").Replace("\n", "").Replace("$", "").Replace("%", "").Replace("&", "");
+                        if (strMultisuggestions[i].Trim().Length != 0)
                         {
-                            suggestions += strMultisuggestions[i].ToString() + "^";
+                            suggestions += strMultisuggestions[i] + "^";
                         }
 
                     }
