@@ -1,10 +1,6 @@
 using System;
 using System.IO;
 using System.Windows;
-using System.Xml.Serialization;
-using Newtonsoft.Json;
-using MySql.Data.MySqlClient;
-using Oracle.DataAccess.Client;
 using CalroNex.Utility;
 
 namespace CalroNex

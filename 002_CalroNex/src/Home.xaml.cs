@@ -1,11 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using Newtonsoft.Json;
-using MySql.Data.MySqlClient;
-using Oracle.DataAccess.Client;
-using System.Data.OleDb;
-using System.Windows.Interop;
 
 namespace CalroNex
 {
