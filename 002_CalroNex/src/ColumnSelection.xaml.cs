@@ -279,11 +279,11 @@ namespace CalroNex
                 int colSize;
                 foreach(ColumnData obj in lstColumns.SelectedItems)
                 {
-                    colName = obj.Name as string;
-                    colDataType = obj.DataType as string;
+                    colName = obj.Name;
+                    colDataType = obj.DataType;
                     // Size comes from the reader as text. A null Size converts to 0, and
                     // non-numeric text throws FormatException, which is not caught here.
-                    colSize = Convert.ToInt32(obj.Size as string);
+                    colSize = Convert.ToInt32(obj.Size);
 
                     App.conversionInfo.ColumnsToConvert[k].Name = colName;
                     App.conversionInfo.ColumnsToConvert[k].Datatype = colDataType;
