@@ -355,7 +355,7 @@ namespace CalroNex
 
 
                     XmlNodeList scriptNodeList = rssDoc.GetElementsByTagName("font");
-                    int i1 = scriptNodeList.Count;
+                    int fontCount = scriptNodeList.Count;
                     int count = 0;
                     foreach (XmlNode x in scriptNodeList)
                     {
@@ -365,13 +365,13 @@ namespace CalroNex
                         // changes what is read.
                         if (x.ParentNode.Attributes[0].Value == cmbLang.SelectedValue.ToString())
                         {
-                            if (count < i1)
+                            if (count < fontCount)
                             {
-                                XmlAttributeCollection xc1 = x.Attributes;
+                                XmlAttributeCollection fontAttributes = x.Attributes;
                                 // SortedDictionary.Add throws ArgumentException if two fonts under
                                 // the same language share a name. The combo then lists fonts in
                                 // key order.
-                                fontScripts.Add(xc1[0].Value, xc1[1].Value);
+                                fontScripts.Add(fontAttributes[0].Value, fontAttributes[1].Value);
                                 count++;
                             }
                         }
