@@ -594,7 +594,7 @@ namespace CalroNex
             // Each distinct value is appended with this separator, so the whole column goes to
             // SplitRequest in one call and can be split back afterwards. With "ab" and "cd" the
             // batch is "ab$=$cd$=$", which splits into "ab", "cd" and a trailing empty string.
-            string SA = "$=$";
+            string separator = "$=$";
             OracleConnection con = null;
             OracleConnection con1 = null;
             OracleCommand cmd = new OracleCommand();
@@ -605,9 +605,9 @@ namespace CalroNex
 
             string sValue = "";
             string resultString = "";
-            string[] stringString = null;
-            string[] resultstringString = null;
-            string[] Sep = { SA };
+            string[] originalPieces = null;
+            string[] convertedPieces = null;
+            string[] Sep = { separator };
 
             //Oracle Converted Table Name
             string newTableName = App.conversionInfo.NewTableName;
@@ -637,25 +637,25 @@ namespace CalroNex
             cmd1.Connection = con; //source connection
             cmd.Connection = con1; //destination connection
 
-            int nooff = 0;
+            int recordCount = 0;
             string query = "Select COUNT(*) FROM " + App.conversionInfo.NewTableName;
             cmd1.CommandText = query;
 
             try
             {
-                nooff = nooff + int.Parse(cmd1.ExecuteScalar().ToString());
+                recordCount = recordCount + int.Parse(cmd1.ExecuteScalar().ToString());
             }
             catch (Exception ex)
             {
-                // A failed count leaves nooff at 0, and the conversion continues.
+                // A failed count leaves recordCount at 0, and the conversion continues.
                 System.Windows.Forms.MessageBox.Show("Following Error recieved from your MYSQL version: " + ex.Message);
             }
 
 
             // The maximum is doubled so that rows read plus updates performed together approach
-            // 100 %. With 50 rows the maximum is 100. If the count query fails, nooff stays 0.
-            App.ProgressMax = nooff * 2;
-            App.noOfRecords = nooff;
+            // 100 %. With 50 rows the maximum is 100. If the count query fails, recordCount stays 0.
+            App.ProgressMax = recordCount * 2;
+            App.noOfRecords = recordCount;
             App.IsSetMax = true;
             App.status = "Retrieving and Updating Records....";
             App.ObjPageObjects.ObjProgress.lblProgress.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
@@ -737,7 +737,7 @@ namespace CalroNex
 
                     }
 
-                    stringString = resultString.Split(Sep, System.StringSplitOptions.None);
+                    originalPieces = resultString.Split(Sep, System.StringSplitOptions.None);
                  
                  
                     if (App.conversionInfo.conversionOption == 1)
@@ -749,13 +749,13 @@ namespace CalroNex
                         resultString = App.con.SplitRequest(resultString, App.conversionInfo.strFontType, App.conversionInfo.strScriptCode);
 
                     }
-                    resultstringString = resultString.Split(Sep, System.StringSplitOptions.None);
+                    convertedPieces = resultString.Split(Sep, System.StringSplitOptions.None);
 
                     // Pieces are paired by position, so the converted string must contain exactly
                     // as many separators as the original. If it has fewer pieces,
-                    // resultstringString[sCounter] throws, and the outer catch ends work on this
+                    // convertedPieces[sCounter] throws, and the outer catch ends work on this
                     // column with Error Code #1.
-                    for (int sCounter = 0; sCounter < stringString.Length; sCounter++)
+                    for (int sCounter = 0; sCounter < originalPieces.Length; sCounter++)
                     {
                         if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                             break;
@@ -763,9 +763,9 @@ namespace CalroNex
                         // A key that is already present keeps its first translation. The trailing
                         // empty piece is added too, but the empty-value check before the UPDATE
                         // skips it.
-                        if (!Data.ContainsKey(stringString[sCounter]))
+                        if (!Data.ContainsKey(originalPieces[sCounter]))
                         {
-                            Data.Add(stringString[sCounter], resultstringString[sCounter]);
+                            Data.Add(originalPieces[sCounter], convertedPieces[sCounter]);
                         }
                     }
 
@@ -773,20 +773,20 @@ namespace CalroNex
 
                     // This walks every key in Data, including keys collected for earlier columns,
                     // and runs each one as an UPDATE against the current column.
-                    foreach (var oldValue1 in Data.Keys)
+                    foreach (var key in Data.Keys)
                     {
                         if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                             break;
 
-                        string newValue1 = "";
-                        string oldValue1_1 = "";
+                        string newValue = "";
+                        string oldValue = "";
                         try
                         {
-                            oldValue1_1 = oldValue1;
+                            oldValue = key;
                             string tempValue;
-                            Data.TryGetValue(oldValue1, out tempValue);
-                            newValue1 = tempValue;
-                            if (!string.IsNullOrEmpty(oldValue1_1) && !string.IsNullOrEmpty(newValue1))
+                            Data.TryGetValue(key, out tempValue);
+                            newValue = tempValue;
+                            if (!string.IsNullOrEmpty(oldValue) && !string.IsNullOrEmpty(newValue))
                             {
                                 //Update the replaced values in Row/Cell of the selected columns
                                 sqlCommand = "update " + newTableName + " set " + columnName + " = :newValue where " + columnName + " = :oldValue";
@@ -800,8 +800,8 @@ namespace CalroNex
                                     // The same command is reused for every value, so earlier
                                     // parameters have to be removed first.
                                     cmd.Parameters.Clear();
-                                    cmd.Parameters.Add(new OracleParameter("newValue", OracleDbType.NVarchar2, newValue1, ParameterDirection.Input));
-                                    cmd.Parameters.Add(new OracleParameter("oldValue", OracleDbType.NVarchar2, oldValue1_1, ParameterDirection.Input));
+                                    cmd.Parameters.Add(new OracleParameter("newValue", OracleDbType.NVarchar2, newValue, ParameterDirection.Input));
+                                    cmd.Parameters.Add(new OracleParameter("oldValue", OracleDbType.NVarchar2, oldValue, ParameterDirection.Input));
                                     
                                     if (cmd.ExecuteNonQuery() > 0)
                                     {
@@ -829,7 +829,7 @@ namespace CalroNex
                                 {
                                     // A failed update is reported and the loop continues with the
                                     // next value.
-                                    System.Windows.Forms.MessageBox.Show("Error Code #3: Update failed \n" + ex.Message + "\n  oldVal= " + oldValue1_1 );
+                                    System.Windows.Forms.MessageBox.Show("Error Code #3: Update failed \n" + ex.Message + "\n  oldVal= " + oldValue );
                                 }
 
                             }
