@@ -863,16 +863,16 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                 // Blocks until _busy is signaled. It is checked once per row here and in AddData.
                 App.ObjPageObjects.ObjProgress._busy.WaitOne();
                 int start = 0;
-                int upperLimit = App.conversionInfo.ColumnsToConvertCount;
-                int lowerLimit = start;
-                for (int col = lowerLimit; col < upperLimit; col++)
+                int columnCount = App.conversionInfo.ColumnsToConvertCount;
+                int firstColumn = start;
+                for (int col = firstColumn; col < columnCount; col++)
                 {
                     if (App.ObjPageObjects.ObjProgress.backgroundWorker1.CancellationPending == true)
                     {
                         break;
                     }
                     sourceData = dataSet.Tables[0].Rows[row][col].ToString();
-                    oldValues[col - lowerLimit].Add(sourceData);
+                    oldValues[col - firstColumn].Add(sourceData);
                    
                     if (sourceData.Trim().Length != 0)
                     {
@@ -910,21 +910,21 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                         break;
                     }
                 int start = 0;
-                int upperLimit = App.conversionInfo.ColumnsToConvertCount;
-                int lowerLimit = start;
-                for (int j = lowerLimit; j < upperLimit; j++)
+                int columnCount = App.conversionInfo.ColumnsToConvertCount;
+                int firstColumn = start;
+                for (int j = firstColumn; j < columnCount; j++)
                 {
-                    string oldValue = oldValues[j - lowerLimit][i].ToString();
+                    string oldValue = oldValues[j - firstColumn][i].ToString();
                     if (oldValue.Trim().Length == 0)
                     {
-                        unicode_data[j - lowerLimit].Add("");
+                        unicode_data[j - firstColumn].Add("");
                     }
                     else
                     {
                         // x advances only on non-blank cells, mirroring the append loop above.
                         // Blank cells get "" and use up no converter output, so the pieces stay
                         // aligned with the cells in row-major order.
-                        unicode_data[j - lowerLimit].Add(unicodeArr[x]);
+                        unicode_data[j - firstColumn].Add(unicodeArr[x]);
                         x = x + 1;
                     }
                 }
