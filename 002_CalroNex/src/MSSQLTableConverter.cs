@@ -32,7 +32,7 @@ class MSSQLTableConverter
 
     private string constraintName = "";
 
-    StringBuilder SourceDataB = new StringBuilder();
+    StringBuilder batchText = new StringBuilder();
     string[] splitter = new string[] { "$=$" };
 
     public MSSQLTableConverter()
@@ -813,7 +813,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
         unicode_data = new ArrayList[App.conversionInfo.ColumnsToConvertCount];
         pkValues = new ArrayList[App.conversionInfo.PrimaryKeyColumns.Count];
         oldValues = new ArrayList[App.conversionInfo.ColumnsToConvertCount];
-        SourceDataB.Clear();
+        batchText.Clear();
         String sql = "select ";
         for (int i = 0; i < App.conversionInfo.ColumnsToConvertCount; i++)
         {
@@ -878,7 +878,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                     {
                         // Only non-blank cells are sent, each followed by "$=$". A row with one
                         // blank of two columns therefore adds one piece, not two.
-                        SourceDataB.Append(sourceData + "$=$");
+                        batchText.Append(sourceData + "$=$");
                     }
                     if (App.ProgressValue % 1 == 0)
                     {
@@ -898,7 +898,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
             }
 
             // All non-blank cells of the batch go to the converter in one request.
-            strUnicode = App.con.SplitRequest(SourceDataB.ToString(), "","");
+            strUnicode = App.con.SplitRequest(batchText.ToString(), "","");
                 // The trailing "$=$" leaves one extra empty element at the end of the split. The
                 // index x never reaches it.
                 List<string> unicodeArr = new List<string>(strUnicode.Split(splitter, StringSplitOptions.None)); ;
@@ -954,7 +954,7 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                     break;
                 }
                 App.ObjPageObjects.ObjProgress._busy.WaitOne();
-                string sqlQuery_u = "update " + QuoteIdentifier(App.conversionInfo.NewTableName) + " set ";
+                string updateQuery = "update " + QuoteIdentifier(App.conversionInfo.NewTableName) + " set ";
                 SqlCommand cmd = new SqlCommand();
                 for (int col = 0; col < App.conversionInfo.ColumnsToConvertCount; col++)
                 {
@@ -964,11 +964,11 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                     }
                     if (col == 0)
                     {
-                        sqlQuery_u += "  " + QuoteIdentifier(App.conversionInfo.ColumnsToConvertNew[col].Name) + "   = @p" + col;
+                        updateQuery += "  " + QuoteIdentifier(App.conversionInfo.ColumnsToConvertNew[col].Name) + "   = @p" + col;
                     }
                     else
                     {
-                        sqlQuery_u += " ,   " + QuoteIdentifier(App.conversionInfo.ColumnsToConvertNew[col].Name) + "   = @p" + col;
+                        updateQuery += " ,   " + QuoteIdentifier(App.conversionInfo.ColumnsToConvertNew[col].Name) + "   = @p" + col;
                     }
                     // Values are sent as parameters @p0, @p1 and so on, one per converted column.
                     // Each row is written with its own UPDATE.
@@ -978,8 +978,8 @@ App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
                 // calling. Row i of this batch therefore updates key lowerLimit + i, and
                 // unicode_data[col][i] must come from the same batch's getData, which reads the
                 // rows in key order.
-                sqlQuery_u += " where CUST_PK_SELLAZA = " + (i + lowerLimit);
-                cmd.CommandText = sqlQuery_u;
+                updateQuery += " where CUST_PK_SELLAZA = " + (i + lowerLimit);
+                cmd.CommandText = updateQuery;
                 // A failed row leaves the batch failed, whatever the later rows return.
                 success = DatabaseHandler.ExecuteNonQuery(cmd) && success;
                
