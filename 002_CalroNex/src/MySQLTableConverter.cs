@@ -751,7 +751,7 @@ namespace CalroNex
 
                                 // updateCount advances once per distinct value read, across all
                                 // columns.
-                                int x = updateCount++;
+                                updateCount++;
                                 if ((int)((float)updateCount / (float)App.ProgressMax * 100) > 0)
                             {
                                 App.ObjPageObjects.ObjProgress.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
