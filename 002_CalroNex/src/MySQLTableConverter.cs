@@ -80,13 +80,13 @@ namespace CalroNex
             {
                 // A false result from AlterTable, which includes an unknown setting, stops the run
                 // before any data is read.
-                Boolean success2 = AlterTable();
-                if (success2 == false) return false;
+                Boolean altered = AlterTable();
+                if (altered == false) return false;
                 if (App.fType == "mysql")
                 {
                     string timeStart = System.DateTime.Now.ToString();
-                    Boolean success3 = GetDataAndConvertMySql();
-                    if (success3 == false) return false;
+                    Boolean converted = GetDataAndConvertMySql();
+                    if (converted == false) return false;
                     string timeEnd = System.DateTime.Now.ToString();
                     MessageBox.Show("Start time= " + timeStart + "  End time= " + timeEnd);
                 }
