@@ -1017,24 +1017,24 @@ namespace CalroNex
                             break;
                         }
 
-                        string toSave = "";
-                        string toGet = "";
-                        string toSet = "";
+                        string oldValue = "";
+                        string newValue = "";
+                        string updateQuery = "";
                         try
                         {
-                            toSave = key;
-                            Data.TryGetValue(key, out toGet);
+                            oldValue = key;
+                            Data.TryGetValue(key, out newValue);
 
                             //if there is anything to write, write it
-                            if (toSave != "" && toGet != "")
+                            if (oldValue != "" && newValue != "")
                             {
-                                toSet = "update " + table + " set [" + col_name + "] = @newValue where [" + col_name + "] = @oldValue";
+                                updateQuery = "update " + table + " set [" + col_name + "] = @newValue where [" + col_name + "] = @oldValue";
                                 try
                                 {
-                                    com_1.CommandText = toSet;
+                                    com_1.CommandText = updateQuery;
                                     com_1.Parameters.Clear();
-                                    com_1.Parameters.AddWithValue("@newValue", toGet);
-                                    com_1.Parameters.AddWithValue("@oldValue", toSave);
+                                    com_1.Parameters.AddWithValue("@newValue", newValue);
+                                    com_1.Parameters.AddWithValue("@oldValue", oldValue);
                                     com_1.ExecuteNonQuery();
                                     App.ProgressValue = ++countIncrement;
 
@@ -1259,24 +1259,24 @@ namespace CalroNex
                                 break;
                             }
 
-                            string toSave = "";
-                            string toGet = "";
-                            string toSet = "";
+                            string oldValue = "";
+                            string newValue = "";
+                            string updateQuery = "";
                             try
                             {
-                                toSave = splitOriginal[s1];
-                                toGet = splitResult[s1];
+                                oldValue = splitOriginal[s1];
+                                newValue = splitResult[s1];
 
                                 //if there is anything to write, write it
-                                if (toSave != "" && toGet != "")
+                                if (oldValue != "" && newValue != "")
                                 {
-                                    toSet = "update " + table + " set " + col_name + " = @newValue where " + col_name + " = @oldValue";
+                                    updateQuery = "update " + table + " set " + col_name + " = @newValue where " + col_name + " = @oldValue";
                                     try
                                     {
-                                        com_1.CommandText = toSet;
+                                        com_1.CommandText = updateQuery;
                                         com_1.Parameters.Clear();
-                                        com_1.Parameters.AddWithValue("@newValue", toGet);
-                                        com_1.Parameters.AddWithValue("@oldValue", toSave);
+                                        com_1.Parameters.AddWithValue("@newValue", newValue);
+                                        com_1.Parameters.AddWithValue("@oldValue", oldValue);
                                         com_1.ExecuteNonQuery();
                                         App.ProgressValue = ++countIncrement;
 
