@@ -772,24 +772,24 @@ namespace CalroNex
 
         public string ModifyDatatype(int col)
         {
-            string data_type_2 = null;
-            string data_type_1 = App.conversionInfo.ColumnsToConvert[col].Datatype;
-            switch (data_type_1)
+            string dataType = null;
+            string sourceType = App.conversionInfo.ColumnsToConvert[col].Datatype;
+            switch (sourceType)
             {
                 case "varchar":
                 case "nvarchar":
                 case "text":
                 case "ntext":
-                    data_type_2 = " nvarchar(max)";
+                    dataType = " nvarchar(max)";
                     break;
 
                 case "char":
                 case "nchar":
-                    int i = App.conversionInfo.ColumnsToConvert[col].Size * 3;
-                    data_type_2 = "nchar(" + i + ")";
+                    int size = App.conversionInfo.ColumnsToConvert[col].Size * 3;
+                    dataType = "nchar(" + size + ")";
                     break;
             }
-            return data_type_2;
+            return dataType;
         }
 
         public bool AlterTable()
