@@ -204,7 +204,7 @@ namespace CalroNex
             }
 
             App.status = "Initializing...";
-            bool b = false;
+            bool created = false;
             App.ObjPageObjects.ObjProgress.lblProgress.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
             {
                 App.ObjPageObjects.ObjProgress.lblProgress.Content = "Initializing...";
@@ -216,18 +216,18 @@ namespace CalroNex
                 {
                     this.objCon.Open();
                     SqlCommand createNewStructure = new SqlCommand("select * into " + App.conversionInfo.NewTableName + " from " + App.conversionInfo.TableName);
-                    b = DatabaseHandler.ExecuteNonQuery(createNewStructure);
+                    created = DatabaseHandler.ExecuteNonQuery(createNewStructure);
                     this.objCon.Close();
                 }
                 else if (App.fType == "mysql")
                 {
                     this.myConnection.Open();
                     MySqlCommand createNewStructure = new MySqlCommand("CREATE TABLE " + App.conversionInfo.NewTableName + " AS SELECT * FROM " + App.conversionInfo.TableName, this.myConnection);
-                    b = DatabaseHandler.ExecuteNonQueryMySQL(createNewStructure);
+                    created = DatabaseHandler.ExecuteNonQueryMySQL(createNewStructure);
                     this.myConnection.Close();
                 }
 
-                return b;
+                return created;
 
             }
             catch (Exception ex)
@@ -273,7 +273,7 @@ namespace CalroNex
             }
 
             bool success = false;
-            string str;
+            string dataType;
             string query3 = "";
 
             for (int i = 0; i < App.conversionInfo.ColumnsToConvertCount; i++)
@@ -282,7 +282,7 @@ namespace CalroNex
                 {
                     break;
                 }
-                str = ModifyDatatype(i);
+                dataType = ModifyDatatype(i);
                 List<string> strCol = new List<string>();
                 if (App.conversionInfo.conversionOption == 2)
                 {
@@ -424,7 +424,7 @@ namespace CalroNex
                 }
                 //--------------------------------end drop previous version's new column-------------------
 
-                addColumnCmd = addColumnCmd + AddColumnsQuery(i, str);
+                addColumnCmd = addColumnCmd + AddColumnsQuery(i, dataType);
                 copyCmd = copyCmd + CopyColumnDataQuery(i);
             }
             if (App.fType == "mssql")
@@ -468,7 +468,7 @@ namespace CalroNex
             }
 
             bool success = false;
-            string str;
+            string dataType;
             try
             {
                 if (App.fType == "mssql")
@@ -514,19 +514,19 @@ namespace CalroNex
                 {
                     addColumnCmd = "ALTER TABLE " + App.conversionInfo.NewTableName + " MODIFY ";
                 }
-                str = ModifyDatatype(i);
+                dataType = ModifyDatatype(i);
                 try
                 {
                     if (App.fType == "mssql")
                     {
-                        addColumnCmd = addColumnCmd + "[" + App.conversionInfo.ColumnsToConvertNew[i].Name + "] " + str;
+                        addColumnCmd = addColumnCmd + "[" + App.conversionInfo.ColumnsToConvertNew[i].Name + "] " + dataType;
                         this.objCon.Open();
                         objCom1.CommandText = addColumnCmd;
                         success = DatabaseHandler.ExecuteNonQuery(objCom1);
                     }
                     else if (App.fType == "mysql")
                     {
-                        addColumnCmd = addColumnCmd + " " + App.conversionInfo.ColumnsToConvertNew[i].Name + " " + str;
+                        addColumnCmd = addColumnCmd + " " + App.conversionInfo.ColumnsToConvertNew[i].Name + " " + dataType;
                         this.myConnection.Open();
                         myCommand1.CommandText = addColumnCmd;
                         success = DatabaseHandler.ExecuteNonQueryMySQL(myCommand1);
@@ -557,7 +557,7 @@ namespace CalroNex
             }
 
             bool success = false;
-            string str;
+            string dataType;
 
             addColumnCmd = "ALTER TABLE " + App.conversionInfo.NewTableName + " ADD ";
             copyCmd = "UPDATE " + App.conversionInfo.NewTableName + " SET ";
@@ -585,7 +585,7 @@ namespace CalroNex
                     break;
                 }
 
-                str = ModifyDatatype(i);
+                dataType = ModifyDatatype(i);
                 List<string> strCol = new List<string>();
                 App.conversionInfo.ColumnsToConvertNew[i].Name = App.conversionInfo.locale + "_" + App.conversionInfo.ColumnsToConvert[i].Name;
 
@@ -731,7 +731,7 @@ namespace CalroNex
                         }
                     }
                 }
-                addColumnCmd = addColumnCmd + AddColumnsQuery(i, str);
+                addColumnCmd = addColumnCmd + AddColumnsQuery(i, dataType);
                 copyCmd = copyCmd + CopyColumnDataQuery(i);
             }
 
@@ -905,9 +905,9 @@ namespace CalroNex
                 }
 
                 columnName = App.conversionInfo.ColumnsToConvert[i].Name;
-                String count = "Select  Count (DISTINCT [" + App.conversionInfo.ColumnsToConvert[i].Name + " ]) from [" + App.conversionInfo.NewTableName + "]";
+                String countQuery = "Select  Count (DISTINCT [" + App.conversionInfo.ColumnsToConvert[i].Name + " ]) from [" + App.conversionInfo.NewTableName + "]";
 
-                com_2.CommandText = count;
+                com_2.CommandText = countQuery;
                 try
                 {
                     value = value + (int.Parse(com_2.ExecuteScalar().ToString()));
@@ -1160,10 +1160,10 @@ namespace CalroNex
                 columnName = App.conversionInfo.ColumnsToConvert[i].Name;
 
                 // MYSQL Script
-                String count = "Select COUNT(" + App.conversionInfo.ColumnsToConvert[i].Name + ") FROM " + App.conversionInfo.NewTableName + " GROUP BY(" + App.conversionInfo.ColumnsToConvert[i].Name + ")";
+                String countQuery = "Select COUNT(" + App.conversionInfo.ColumnsToConvert[i].Name + ") FROM " + App.conversionInfo.NewTableName + " GROUP BY(" + App.conversionInfo.ColumnsToConvert[i].Name + ")";
 
 
-                com_2.CommandText = count;
+                com_2.CommandText = countQuery;
                 try
                 {
                     value = value + (int.Parse(com_2.ExecuteScalar().ToString()));
