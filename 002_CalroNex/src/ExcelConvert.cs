@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using  Excel = Excel8.Interop;
 using System.Windows;
 using System.Text;
-using System.Runtime.CompilerServices;
 
 namespace CalroNex
 { 

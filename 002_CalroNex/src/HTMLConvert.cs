@@ -1,14 +1,8 @@
-using Newtonsoft.Json;
 using System;
 using System.Windows;
 using System.Text;
-using Microsoft.Win32;
 using mshtml;
-using System.Net;
 using System.IO;
-using Ionic.Zip;
-using System.Security.Cryptography;
-using System.Diagnostics.Eventing.Reader;
 
 namespace CalroNex
 {

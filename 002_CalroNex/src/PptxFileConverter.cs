@@ -4,9 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using System.Windows.Documents;
 using System.Windows;
-using System.Windows.Controls;
 
 namespace CalroNex
 {

@@ -3,19 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows;
-using System.Windows.Documents;
 using System.IO;
 
 using System.Windows.Threading;
-using MySql.Data.MySqlClient;
-using Oracle.DataAccess.Client;
-using DocumentFormat.OpenXml.Drawing.Diagrams;
-using DocumentFormat.OpenXml.Drawing.Charts;
 using SubtitlesParser.Classes.Parsers;
 using SubtitlesParser.Classes;
-using System.Windows.Controls;
-using System.Windows.Forms;
-using ComboBox = System.Windows.Controls.ComboBox;
 
 
 namespace CalroNex
