@@ -93,15 +93,15 @@ namespace CalroNex
                 PresentationPart presentationPart = presentationDocument.PresentationPart;
                 // Get a reference to the slide ID collection.
                 
-                DocumentFormat.OpenXml.OpenXmlElementList li = presentationPart.Presentation.SlideIdList.ChildElements;
+                DocumentFormat.OpenXml.OpenXmlElementList slideIds = presentationPart.Presentation.SlideIdList.ChildElements;
 
-                long c = presentationPart.SlideParts.Count();
-                for (int i = 0; i < c; i++)
+                long slideCount = presentationPart.SlideParts.Count();
+                for (int i = 0; i < slideCount; i++)
                 {
                     if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                         break;
-                    string rId = (li[i] as DocumentFormat.OpenXml.Presentation.SlideId).RelationshipId;
-                    rId = (li[i] as DocumentFormat.OpenXml.Presentation.SlideId).RelationshipId;
+                    string rId = (slideIds[i] as DocumentFormat.OpenXml.Presentation.SlideId).RelationshipId;
+                    rId = (slideIds[i] as DocumentFormat.OpenXml.Presentation.SlideId).RelationshipId;
                     SlidePart slide = (SlidePart)presentationPart.GetPartById(rId);
                     System.Text.StringBuilder sb = new System.Text.StringBuilder();
                     // Only Text values are changed while enumerating and no elements are added or
@@ -269,7 +269,7 @@ namespace CalroNex
                     break;
                 DataString.Append(piece + "$=$");
                 current_count++;
-                App.ObjPageObjects.ObjProgress.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(ap));
+                App.ObjPageObjects.ObjProgress.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(showReadingProgress));
             }
 
             // orig_words and words are paired by index, so the reply must keep the "$=$" markers.
@@ -425,7 +425,7 @@ namespace CalroNex
         /// Touches controls directly, so it may only be called on the UI thread. The percent is
         /// current_count over App.ProgressMax: 50 of 200 gives 25.
         /// </summary>
-        private void ap()
+        private void showReadingProgress()
         {
             App.ObjPageObjects.ObjProgress.progressBar1.Value = ((int)(((float)current_count / (float)App.ProgressMax) * 100));
             App.ObjPageObjects.ObjProgress.lblProgressPerc.Content = "Reading file: " + ((int)(((float)current_count / (float)App.ProgressMax) * 100)).ToString() + " % Completed";
@@ -433,7 +433,7 @@ namespace CalroNex
         }
 
         /// <summary>
-        /// Same as ap: reads controls directly and must be called on the UI thread.
+        /// Same as showReadingProgress: reads controls directly and must be called on the UI thread.
         /// </summary>
         private void aq()
         {
