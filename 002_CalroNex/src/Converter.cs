@@ -654,9 +654,7 @@ namespace CalroNex
                     // empty pieces removed, and only the first piece is kept. For example,
                     // "abc(^)def" gives "abc". A missing or empty response throws inside the try,
                     // and the text sent is returned.
-                    var tranString = ((string)JObject.Parse(responseText)["response"]).Split(new[] { "(^)" }, StringSplitOptions.RemoveEmptyEntries)[0];
-
-                    result = tranString;
+                    result = ((string)JObject.Parse(responseText)["response"]).Split(new[] { "(^)" }, StringSplitOptions.RemoveEmptyEntries)[0];
                 }
             }
             catch (Exception ex)
@@ -703,7 +701,7 @@ namespace CalroNex
                     {
                         break; 
                     }
-                    AddressFamily x = (System.Net.Sockets.AddressFamily)ip.AddressFamily;
+                    AddressFamily x = ip.AddressFamily;
                     if (x.ToString() == "InterNetwork")
                     {
                         ClientIP = ip.ToString();
@@ -719,7 +717,6 @@ namespace CalroNex
                 // other option value reach the envelope code below.
                 if (App.conversionInfo.conversionOption == 3)
                 {
-                    HttpWebRequest lev = null;
                     string delimiter = "$=$";
                     string[] paramName = { "ClientID", "sText", "sLocale", "tLocale", "mapID", "delimiter", "isNameTrans", "isTrans", "isOnlyTrans", "WordTrans", "isJSON", "MTName" };
 
@@ -926,7 +923,7 @@ namespace CalroNex
                     {
                         break;
                     }
-                    AddressFamily x = (System.Net.Sockets.AddressFamily)ip.AddressFamily;
+                    AddressFamily x = ip.AddressFamily;
                     if (x.ToString() == "InterNetwork")
                     {
                         ClientIP = ip.ToString();
