@@ -319,7 +319,7 @@ namespace CalroNex
             // advance SegmentCounter, so option 3's final flush counts the non-empty segments.
             arrSegments = originalData.Split(Seperator, StringSplitOptions.None);
             int nonEmptyCount = arrSegments.Count(s => s != "");
-            List<string> s1 = new List<string>();
+            List<string> batches = new List<string>();
             int counter = 0;
             int SegmentCounter = 0;
             int arrlen = arrSegments.Length;
@@ -349,14 +349,14 @@ namespace CalroNex
                                 strlen = sb.Length;
                                   
                                 // Once the buffer reaches 20000 characters, the batch built so far
-                                // is stored in s1. The current segment is appended again to start
+                                // is stored in batches. The current segment is appended again to start
                                 // the next batch. A segment alone in the buffer stays there.
                                 if (strlen >= 20000 && strlen > strSegment.Length)
                                 {
                                     int strSegmentlen = strSegment.Length;
                                     int removeIndex = sb.Length - strSegment.Length;
                                     sb.Remove(removeIndex-3, strSegmentlen + 3);
-                                    s1.Add(sb.ToString() + "$=$");
+                                    batches.Add(sb.ToString() + "$=$");
                                     sb.Clear();
                                     sb.Append(strSegment);
                                    
@@ -369,19 +369,19 @@ namespace CalroNex
                                 {
                                     countSegment++;
                                     Segcount = Segcount + SegmentCounter;
-                                    s1.Add(sb.ToString());
+                                    batches.Add(sb.ToString());
                                     sb.Clear();
                                     SegmentCounter = 0;
                                 }
-                                // This final flush sends every batch collected in s1 through
+                                // This final flush sends every batch collected in batches through
                                 // TransfileReq in one call and concatenates the per-batch results
                                 // into r in order.
                                 if (Segcount + SegmentCounter == nonEmptyCount)
                                 {
                                    
                                     if (sb.Length > 0)
-                                        s1.Add(sb.ToString());
-                                    foreach (string res in TransfileReq(s1, "", ""))
+                                        batches.Add(sb.ToString());
+                                    foreach (string res in TransfileReq(batches, "", ""))
                                     {
                                         if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                                         {
@@ -414,14 +414,14 @@ namespace CalroNex
                                 // Each response entry is separated by ';' and its fields by '^'.
                                 // Only the first field of each entry is kept, and the kept fields
                                 // are joined with spaces. For example, "ab^x;cd^y" gives "ab cd ".
-                                foreach (string proc in strConv.Split(';').ToList())
+                                foreach (string entry in strConv.Split(';').ToList())
                                 {
                                     if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                                     {
                                         break;
                                     }
-                                    proc.Split('^').FirstOrDefault();
-                                    r = r + proc.Split('^').FirstOrDefault();
+                                    entry.Split('^').FirstOrDefault();
+                                    r = r + entry.Split('^').FirstOrDefault();
                                     r = r.Replace("\0", "").Replace("\r", "").Replace("\r\n", "").Replace("\0M\r", "");
                                     r = r + ' ';
 
@@ -455,13 +455,13 @@ namespace CalroNex
                                     {
                                         ustrSegment = Uri.EscapeDataString(sb.Append(word).ToString());
                                         strConv = ConvertReq(ustrSegment, "", "");
-                                        foreach (string proc in strConv.Split(';').ToList())
+                                        foreach (string entry in strConv.Split(';').ToList())
                                         {
                                             if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                                             {
                                                 break;
                                             }
-                                            r = r + proc.Split('^').FirstOrDefault();
+                                            r = r + entry.Split('^').FirstOrDefault();
                                             r = r + " ";
 
                                         }
@@ -470,13 +470,13 @@ namespace CalroNex
                                 }
                                 ustrSegment = Uri.EscapeDataString(sb.ToString());
                                 strConv = ConvertReq(ustrSegment, "", "");
-                                foreach (string proc in strConv.Split(';').ToList())
+                                foreach (string entry in strConv.Split(';').ToList())
                                 {
                                     if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                                     {
                                         break;
                                     }
-                                    r = r + proc.Split('^').FirstOrDefault();
+                                    r = r + entry.Split('^').FirstOrDefault();
                                     r.TrimEnd();
                                     r = r + ' ';
 
@@ -498,13 +498,13 @@ namespace CalroNex
                                     strConv = ConvertReq(strConv, "", "");
 
                                     sb = new StringBuilder();
-                                    foreach (string proc in strConv.Split(';').ToList())
+                                    foreach (string entry in strConv.Split(';').ToList())
                                     {
                                         if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                                         {
                                             break;
                                         }
-                                        r = r + proc.Split('^').FirstOrDefault();
+                                        r = r + entry.Split('^').FirstOrDefault();
                                         r = r + ' ';
 
                                     }
@@ -515,13 +515,13 @@ namespace CalroNex
                                     strConv = ConvertReq(strConv, "", "");
 
                                     sb = new StringBuilder();
-                                    foreach (string proc in strConv.Split(';').ToList())
+                                    foreach (string entry in strConv.Split(';').ToList())
                                     {
                                         if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                                         {
                                             break;
                                         }
-                                        r = r + proc.Split('^').FirstOrDefault();
+                                        r = r + entry.Split('^').FirstOrDefault();
                                         r = r + ' ';
 
                                     }
@@ -688,8 +688,8 @@ namespace CalroNex
                 string csDNSName = System.Net.Dns.GetHostName();
 
                 string ClientIP;
-                int svCode = getSourceFormatCode();
-                string inParam = svCode.ToString();
+                int formatCode = getSourceFormatCode();
+                string inParam = formatCode.ToString();
 
                 ClientIP = "";
 
@@ -701,8 +701,8 @@ namespace CalroNex
                     {
                         break; 
                     }
-                    AddressFamily x = ip.AddressFamily;
-                    if (x.ToString() == "InterNetwork")
+                    AddressFamily family = ip.AddressFamily;
+                    if (family.ToString() == "InterNetwork")
                     {
                         ClientIP = ip.ToString();
                     }
@@ -913,8 +913,8 @@ namespace CalroNex
                 string csDNSName = System.Net.Dns.GetHostName();
 
                 string ClientIP;
-                int svCode = getSourceFormatCode();
-                string inParam = svCode.ToString();
+                int formatCode = getSourceFormatCode();
+                string inParam = formatCode.ToString();
                 ClientIP = "";
 
                 foreach (IPAddress ip in Dns.GetHostEntry(csDNSName).AddressList)
@@ -923,8 +923,8 @@ namespace CalroNex
                     {
                         break;
                     }
-                    AddressFamily x = ip.AddressFamily;
-                    if (x.ToString() == "InterNetwork")
+                    AddressFamily family = ip.AddressFamily;
+                    if (family.ToString() == "InterNetwork")
                     {
                         ClientIP = ip.ToString();
                     }
