@@ -23,7 +23,7 @@ namespace CalroNex
         private int totalElementCount;
         public void convertFile(string inputFile, string outputfile)
         {
-            string path2 = "";
+            string html = "";
             string[] to_split = new string[] { "$=$" };
 
             App.ProgressValue = 0;
@@ -52,10 +52,10 @@ namespace CalroNex
                 orig_data = "";
                 status = "convert";
                 // On a parse error parseHTML rethrows, so nothing is written.
-                path2 = parseHTML(ref inputFile, "UTF8");
+                html = parseHTML(ref inputFile, "UTF8");
 
 
-                System.IO.File.WriteAllText(outputfile, path2, System.Text.Encoding.Unicode);
+                System.IO.File.WriteAllText(outputfile, html, System.Text.Encoding.Unicode);
 
             }
             catch (System.Net.WebException webEx)
@@ -75,7 +75,7 @@ namespace CalroNex
 
         protected internal string parseHTML(ref string inputFile, string Encoding)
         {
-            string path2 = "";
+            string html = "";
             try
             {
 
@@ -101,11 +101,11 @@ namespace CalroNex
                 parseElements(ihtmlElementCollection2);
 
 
-                path2 = htmlDocumentClass.documentElement.outerHTML;
+                html = htmlDocumentClass.documentElement.outerHTML;
                 App.ProgressMax = totalElementCount;
 
                 htmlDocumentClass.close();
-                return path2;
+                return html;
             }
             catch (Exception ex)
             {
@@ -121,7 +121,7 @@ namespace CalroNex
         /// </summary>
         protected internal string WriteHTML(ref string inputFile, string Encoding)
         {
-            string path2 = "";
+            string html = "";
             try
             {
 
@@ -138,16 +138,16 @@ namespace CalroNex
 
                 parseElements(ihtmlElementCollection2);
 
-                path2 = htmlDocumentClass.documentElement.outerHTML;
+                html = htmlDocumentClass.documentElement.outerHTML;
                 App.ProgressMax = totalElementCount;
 
                 htmlDocumentClass.close();
-                return path2;
+                return html;
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message + "\n" + ex.StackTrace, "Error #3", MessageBoxButton.OK, MessageBoxImage.Error);
-                return path2;
+                return html;
             }
 
         }
@@ -217,9 +217,9 @@ namespace CalroNex
 
                 if (node.hasChildNodes())
                 {
-                    foreach (IHTMLDOMNode ee in (mshtml.IHTMLDOMChildrenCollection)node.childNodes)
+                    foreach (IHTMLDOMNode child in (mshtml.IHTMLDOMChildrenCollection)node.childNodes)
                     {
-                        parseNodes(ee);
+                        parseNodes(child);
                     }
                 }
             }
