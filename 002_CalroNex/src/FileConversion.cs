@@ -38,7 +38,7 @@ namespace CalroNex
         SortedDictionary<String, String> scripts = new SortedDictionary<String, String>();
         int loaded;
         public static string strScriptName;
-        WF.FolderBrowserDialog fdlg = new WF.FolderBrowserDialog();
+        WF.FolderBrowserDialog folderDialog = new WF.FolderBrowserDialog();
         private String inputFolderPath = "";
         private String outputFolderPath = "";
         private String inputFilePath = "";
@@ -391,11 +391,11 @@ namespace CalroNex
         private void btnBrowseSource_Click(object sender, RoutedEventArgs e)
         {
             bool InputFileIsEmpty = false;
-            fdlg.RootFolder = Environment.SpecialFolder.Desktop;
-            WF.DialogResult result = fdlg.ShowDialog();
+            folderDialog.RootFolder = Environment.SpecialFolder.Desktop;
+            WF.DialogResult result = folderDialog.ShowDialog();
             if (result == WF.DialogResult.OK)
             {
-                inputFolderPath = fdlg.SelectedPath;
+                inputFolderPath = folderDialog.SelectedPath;
 
                 foreach (String file in System.IO.Directory.EnumerateFiles(inputFolderPath))
                 {
@@ -453,11 +453,11 @@ namespace CalroNex
         private void btnBrowseDest_Click(object sender, RoutedEventArgs e)
         {
 
-            fdlg.RootFolder = Environment.SpecialFolder.Desktop;
-            WF.DialogResult result = fdlg.ShowDialog();
+            folderDialog.RootFolder = Environment.SpecialFolder.Desktop;
+            WF.DialogResult result = folderDialog.ShowDialog();
             if (result == WF.DialogResult.OK)
             {
-                outputFolderPath = fdlg.SelectedPath;
+                outputFolderPath = folderDialog.SelectedPath;
 
                 //Check to see if there are permissions to access the target folder
                 try
@@ -610,12 +610,12 @@ namespace CalroNex
 
                 if (this.hasDirectories(inputDInfo))
                 {
-                    foreach (DirectoryInfo di1 in inputDInfo.GetDirectories())
+                    foreach (DirectoryInfo subDir in inputDInfo.GetDirectories())
                     {
                         // Compared by full path against the parent level's output folder only.
-                        if (di1.FullName != outputDInfoTemp.FullName)
+                        if (subDir.FullName != outputDInfoTemp.FullName)
                         {
-                            browseAndConvert(di1);
+                            browseAndConvert(subDir);
                         }
                         // A cancel stops walking further subfolders. convertFiles then breaks on
                         // its first file, so this folder converts nothing.
@@ -652,7 +652,7 @@ namespace CalroNex
                     string[] strWord2007 = null;
                     string[] strWord97 = null;
                     string[] strPdf = null;
-                    string[] strcfx = null;
+                    string[] strXml = null;
                     string[] strFiles = null;
 
                     if (App.fType == "text")
@@ -721,20 +721,20 @@ namespace CalroNex
                         strWord97 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
                                      where files.ToLower().EndsWith(".doc")
                                      select files).ToArray();
-                        string[] strWord99 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
+                        string[] strRtf = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
                                               where files.ToLower().EndsWith(".rtf")
                                               select files).ToArray();
                         strPdf = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
                                   where files.ToLower().EndsWith(".pdf")
                                   select files).ToArray();
-                        strFiles = new String[strWord2007.Length + strWord97.Length + strWord99.Length + strPdf.Length];
+                        strFiles = new String[strWord2007.Length + strWord97.Length + strRtf.Length + strPdf.Length];
                         strWord2007.CopyTo(strFiles, 0);
                         strWord97.CopyTo(strFiles, strWord2007.Length);
                         strPdf.CopyTo(strFiles, strWord2007.Length + strWord97.Length);
                         // Word files are laid out as docx, doc, pdf, rtf. Example: 2 docx, 1 doc,
                         // 1 pdf and 3 rtf give length 7: docx at 0–1, doc at 2, pdf at 3, rtf at
                         // 4–6.
-                        strWord99.CopyTo(strFiles, strPdf.Length + strWord97.Length + strWord2007.Length);
+                        strRtf.CopyTo(strFiles, strPdf.Length + strWord97.Length + strWord2007.Length);
                         (from x in strFiles select x).ToArray();
                     }
                     else if (App.fType == "html")
@@ -770,22 +770,22 @@ namespace CalroNex
                     }                   
                     else if (App.fType == "xliff")
                     {
-                        strcfx = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
+                        strXml = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
                                   where files.ToLower().EndsWith(".xml")
                                   select files).ToArray();
-                        strFiles = new String[strcfx.Length];
-                        strcfx.CopyTo(strFiles, 0);
+                        strFiles = new String[strXml.Length];
+                        strXml.CopyTo(strFiles, 0);
                         (from x in strFiles select x).ToArray();
                     }
 
                     
                     
-                    var duplfiles = (from c in (from s in strFiles select s).ToArray() where c != null select c).ToArray();
+                    var listedFiles = (from c in (from s in strFiles select s).ToArray() where c != null select c).ToArray();
 
-                    foreach (string i in duplfiles)
+                    foreach (string file in listedFiles)
                     {
-                        inputFilePath = i;
-                        outputFilePath = outputDInfo.FullName + "\\" + Path.GetFileName(i);
+                        inputFilePath = file;
+                        outputFilePath = outputDInfo.FullName + "\\" + Path.GetFileName(file);
                         // Copies the original only when no output exists at that path. A file a
                         // converter has written is never overwritten, so the copy only fills in
                         // files that produced no output.
@@ -833,9 +833,9 @@ namespace CalroNex
         {
             if (this.hasDirectories(inputDInfo))
             {
-                foreach (DirectoryInfo di1 in inputDInfo.GetDirectories())
+                foreach (DirectoryInfo subDir in inputDInfo.GetDirectories())
                 {
-                    countFiles(di1);
+                    countFiles(subDir);
                 }
             }
 
@@ -847,7 +847,7 @@ namespace CalroNex
             string[] strWord2007 = null;
             string[] strWord97 = null;
             string[] strPdf = null;
-            string[] strcfx = null;
+            string[] strXml = null;
             string[] strFiles = null;
 
             if (App.fType == "text")
@@ -914,17 +914,17 @@ namespace CalroNex
                 strWord97 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
                              where files.ToLower().EndsWith(".doc")
                              select files).ToArray();
-                string[] strWord99 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
+                string[] strRtf = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
                                       where files.ToLower().EndsWith(".rtf")
                                       select files).ToArray();
                 strPdf = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
                           where files.ToLower().EndsWith(".pdf")
                           select files).ToArray();
-                strFiles = new String[strWord2007.Length + strWord97.Length + strWord99.Length + strPdf.Length];
+                strFiles = new String[strWord2007.Length + strWord97.Length + strRtf.Length + strPdf.Length];
                 strWord2007.CopyTo(strFiles, 0);
                 strWord97.CopyTo(strFiles, strWord2007.Length);
                 strPdf.CopyTo(strFiles, strWord2007.Length + strWord97.Length);
-                strWord99.CopyTo(strFiles, strWord2007.Length + strWord97.Length + strPdf.Length);
+                strRtf.CopyTo(strFiles, strWord2007.Length + strWord97.Length + strPdf.Length);
                 (from x in strFiles select x).ToArray();
             }
             else if (App.fType == "html")
@@ -960,29 +960,29 @@ namespace CalroNex
             }
             else if (App.fType == "xliff")
             {
-                strcfx = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
+                strXml = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
                           where files.ToLower().EndsWith(".xml")
                           select files).ToArray();
-                string[] strcfx2 = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
+                string[] strXlf = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
                                     where files.ToLower().EndsWith(".xlf")
                                     select files).ToArray();
 
-                strFiles = strcfx.Concat(strcfx2).ToArray();
+                strFiles = strXml.Concat(strXlf).ToArray();
 
                 (from x in strFiles select x).ToArray();
             }
-            var duplfiles = (from c in (from s in strFiles select s).ToArray() where c != null select c).ToArray();
+            var listedFiles = (from c in (from s in strFiles select s).ToArray() where c != null select c).ToArray();
 
-            foreach (string i in duplfiles)
+            foreach (string file in listedFiles)
             {
 
                 // Names starting with "$" or "~" (temporary and lock files such as Office creates)
                 // are left out. This is the same rule convertFiles applies, so the "out of" total
                 // matches the files actually processed.
-                if (!Path.GetFileName(i).StartsWith("$") && !Path.GetFileName(i).StartsWith("~"))
+                if (!Path.GetFileName(file).StartsWith("$") && !Path.GetFileName(file).StartsWith("~"))
                 {
                     App.conversionInfo.totalFiles++;
-                    Filenames.Add(i);
+                    Filenames.Add(file);
                 }
             }
         }
