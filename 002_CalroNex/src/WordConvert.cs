@@ -115,7 +115,7 @@ namespace CalroNex
                 }
                 int typeOfEnd = 0;
                 int end;
-                int Row;
+                int rowCount;
                 Object start = 0;
                 Object end1 = 0;
                 int cnt = doc1.Shapes.Count;
@@ -226,8 +226,8 @@ namespace CalroNex
                     }
                     table = tables[t];
                     rows = table.Rows;
-                    Row = rows.Count;
-                    for (int r = 1; r <= Row; r++)
+                    rowCount = rows.Count;
+                    for (int r = 1; r <= rowCount; r++)
                     {
                         if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                         {
@@ -237,8 +237,8 @@ namespace CalroNex
                         {
                             row = rows[r];
                             cells = row.Cells;
-                            int counter = cells.Count;
-                            for (int c = 1; c <= counter; c++)
+                            int cellCount = cells.Count;
+                            for (int c = 1; c <= cellCount; c++)
                             {
                                 if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                                 {
