@@ -81,14 +81,14 @@ namespace CalroNex
                     cnt = 0;
                     List<SubtitleItem> items = new SrtParser().ParseStream(App.reader.BaseStream, System.Text.Encoding.Default);
 
-                    foreach (var it in items)
+                    foreach (var item in items)
                     {
                         if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                         {
                             break;
                         }
                         cnt1++;
-                        string tempout = string.Join("#=#", it.Lines);
+                        string tempout = string.Join("#=#", item.Lines);
 
                         // "#=#" joins the lines inside one caption and "$=$" ends each caption.
                         // Both markers must come back unchanged from the conversion so that the
@@ -108,27 +108,27 @@ namespace CalroNex
 
                     // Every caption ends in "$=$", so the last piece is always empty. The empty
                     // check below skips it without advancing cnt.
-                    string[] line2 = con.SplitRequest(out_str, "", "").Split(to_split, System.StringSplitOptions.None);
+                    string[] captions = con.SplitRequest(out_str, "", "").Split(to_split, System.StringSplitOptions.None);
                     App.ObjPageObjects.ObjProgress.progressBar1.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                     {
                         App.ObjPageObjects.ObjProgress.progressBar1.Value = 0;
                     }));
                     cnt = 0;
-                    foreach (string header in line2)
+                    foreach (string caption in captions)
                     {
                         if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                         {
                             break;
                         }
-                        if (!string.IsNullOrEmpty(header))
+                        if (!string.IsNullOrEmpty(caption))
                         {
                             string start_str, end_str;
                             Srt_Time(items, out start_str, out end_str);
                             string[] split_val = { "#=#" };
 
-                            string[] line3 = header.Split(split_val, System.StringSplitOptions.None);
+                            string[] captionLines = caption.Split(split_val, System.StringSplitOptions.None);
 
-                            WriteToSrtOpFiles(line3, start_str, end_str);
+                            WriteToSrtOpFiles(captionLines, start_str, end_str);
 
                             cnt++;
                             App.ObjPageObjects.ObjProgress.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
@@ -166,7 +166,7 @@ namespace CalroNex
             }
         }
 
-        private void WriteToSrtOpFiles(string[] s, string start_str, string end_str)
+        private void WriteToSrtOpFiles(string[] lines, string start_str, string end_str)
         {
             if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
             {
@@ -184,36 +184,36 @@ namespace CalroNex
             if (App.conversionInfo.conversionOption == 3)
             {
 
-                for (int i = 0; i < s.Length; i++)
+                for (int i = 0; i < lines.Length; i++)
                 {
                     if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                     {
                         break;
                     }
-                    if (s[i].Contains("%"))
+                    if (lines[i].Contains("%"))
                     {
                         // Only the first matching rule applies: cut at the last '%', else the last
                         // '0', else the last '1'. For example, "ab%c" becomes "ab". A literal \r
                         // sequence then becomes a carriage return.
-                        s[i] = (s[i].Substring(0, s[i].LastIndexOf('%')).Replace("\\r", "\r"));
+                        lines[i] = (lines[i].Substring(0, lines[i].LastIndexOf('%')).Replace("\\r", "\r"));
                     }
-                    else if (s[i].Contains("0"))
+                    else if (lines[i].Contains("0"))
                     {
-                        s[i] = (s[i].Substring(0, s[i].LastIndexOf('0')).Replace("\\r", "\r"));
+                        lines[i] = (lines[i].Substring(0, lines[i].LastIndexOf('0')).Replace("\\r", "\r"));
                     }
-                    else if (s[i].Contains("1"))
+                    else if (lines[i].Contains("1"))
                     {
-                        s[i] = (s[i].Substring(0, s[i].LastIndexOf('1')).Replace("\\r", "\r"));
+                        lines[i] = (lines[i].Substring(0, lines[i].LastIndexOf('1')).Replace("\\r", "\r"));
                     }
                     else
-                        s[i] = s[i].Replace("\\r", "\r");
+                        lines[i] = lines[i].Replace("\\r", "\r");
                 }
 
 
             }
-            foreach (string str in s)
+            foreach (string line in lines)
             {
-                App.writer.WriteLine(str);
+                App.writer.WriteLine(line);
             }
             App.writer.Write(App.writer.NewLine);
         }
