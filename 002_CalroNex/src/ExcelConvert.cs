@@ -52,7 +52,6 @@ namespace CalroNex
                     if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                         break;
                     App.workSheet = App.workbook.Worksheets[worksheet_number];
-                    object missing = new object(); ;
                     if (App.workSheet.ProtectContents == true)
                         App.workSheet.Unprotect(Type.Missing);
                     
@@ -233,7 +232,6 @@ namespace CalroNex
                     if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                         break;                  
                     App.workSheet = App.workbook.Worksheets[worksheet_number];
-                    object missing = new object(); ;
                     if (App.workSheet.ProtectContents == true)
                         App.workSheet.Unprotect(Type.Missing);
 

@@ -63,7 +63,7 @@ namespace CalroNex
             }
             catch (Exception)
             {
-                var Box = MessageBox.Show("Error in operation. Error #28", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("Error in operation. Error #28", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
 
@@ -181,7 +181,7 @@ namespace CalroNex
             }
             catch (Exception)
             {
-                var Box = MessageBox.Show("Error in operation. Error #29", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("Error in operation. Error #29", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -218,7 +218,7 @@ namespace CalroNex
             }
             catch (Exception)
             {
-                var Box = MessageBox.Show("Error in operation. Error #28", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("Error in operation. Error #28", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
             try
@@ -346,7 +346,7 @@ namespace CalroNex
             }
             catch (Exception)
             {
-                var Box = MessageBox.Show("Error in operation. Error #29", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("Error in operation. Error #29", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -435,7 +435,7 @@ namespace CalroNex
             }
             catch (Exception)
             {
-                var Box = MessageBox.Show("Error in operation. Error #29", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("Error in operation. Error #29", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             // The temp folder is removed even when packing failed, because exceptions above are
             // reported and not thrown. A cancellation caught at the top of this method removes it

@@ -208,7 +208,6 @@ namespace CalroNex
                             }
                         }
                     }
-                    var texts1 = sb.ToString();
                     // Each slide is saved after it is processed, so slides finished before a
                     // cancel are kept.
                     slide.Slide.Save();

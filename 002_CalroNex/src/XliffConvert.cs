@@ -108,7 +108,6 @@ namespace CalroNex
                             App.ObjPageObjects.ObjProgress.lblProgressPerc.UpdateLayout();
                         }));
                     }
-                    int strlength = request.Length;
                     request = DataString.ToString();
                     // A response with fewer "$=$" pieces than collected units makes
                     // TranslatedText[cnt] throw, and that is reported by the general catch.
