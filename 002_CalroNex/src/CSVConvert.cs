@@ -146,7 +146,7 @@ namespace CalroNex
                         {
                             if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                                 break;
-                            var lineText = outputData[i].ToString();
+                            var lineText = outputData[i];
                             if (lineText.Contains(","))
                             {
                                 lineText = lineText.Substring(0, lineText.LastIndexOf(',')).Replace("\\r", "\r");

@@ -353,7 +353,7 @@ namespace CalroNex
                     {
                         if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                             break;
-                        var tmp = con_data[i].ToString();
+                        var tmp = con_data[i];
                         // Transliteration results are cut at the last '%', else the last '0', else
                         // the last '1', so "abc%12" becomes "abc". Literal backslash-r pairs
                         // become carriage returns.

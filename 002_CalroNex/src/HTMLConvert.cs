@@ -225,7 +225,7 @@ namespace CalroNex
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString(), "Error #1", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(ex.Message, "Error #1", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             return 0;
         }
