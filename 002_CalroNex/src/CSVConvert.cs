@@ -60,20 +60,20 @@ namespace CalroNex
                 if (App.writer != null)
                 {
                     string[] outputData = { "" };
-                    string tmpStr = "";
-                    string tmp = "";
+                    string joinedLines = "";
+                    string inputLine = "";
                     cnt = 0;
                     while (App.reader.Peek() != -1)
                     {
                         if (App.ObjPageObjects.ObjFileConversion.backgroundWorker1.CancellationPending)
                             break;
                         cnt += 1;
-                        tmp = App.reader.ReadLine();
+                        inputLine = App.reader.ReadLine();
                          
                         // Every line, the last included, is followed by the marker. Splitting
                         // later therefore yields one extra empty element, and the output gains a
                         // trailing empty line.
-                        stb.Append(tmp + splitter_str[0]);
+                        stb.Append(inputLine + splitter_str[0]);
 
                         App.ObjPageObjects.ObjProgress.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(delegate ()
                         {
@@ -86,20 +86,20 @@ namespace CalroNex
                     // Resets the maximum to the lines actually read, so the saving percentage is
                     // measured against them.
                     App.ProgressMax = cnt;
-                    tmpStr = stb.ToString();
+                    joinedLines = stb.ToString();
 
                     // The whole text goes to the converter in one call, with an empty font type
                     // and an empty script code.
-                    outputData = con.SplitRequest(tmpStr, "", "").Split(splitter_str, StringSplitOptions.None);
+                    outputData = con.SplitRequest(joinedLines, "", "").Split(splitter_str, StringSplitOptions.None);
 
                     //Convert transliteration data
                     if (App.conversionInfo.conversionOption == 3)
                     {
-                        string tmp2 = "";
+                        string translatedLines = "";
                         // In transliteration mode the result above is replaced. Every
                         // comma-separated cell is converted on its own, and only the text before
                         // the first marker in the reply is kept.
-                        List<string> fulLines = tmpStr.Split(splitter_str, StringSplitOptions.None).ToList();
+                        List<string> fulLines = joinedLines.Split(splitter_str, StringSplitOptions.None).ToList();
                         foreach (var line in fulLines)
                         {
                             List<string> col = line.Split(',').ToList();
@@ -135,12 +135,12 @@ namespace CalroNex
                                 }
                                 // Each cell gets a trailing comma and each line a trailing marker.
                                 // The loop below drops the last comma of each line.
-                                tmp2 += cellText;
-                                tmp2 += ",";
+                                translatedLines += cellText;
+                                translatedLines += ",";
                             }
-                            tmp2 += splitter_str[0];
+                            translatedLines += splitter_str[0];
                         }
-                        outputData = tmp2.Split(splitter_str, StringSplitOptions.None);
+                        outputData = translatedLines.Split(splitter_str, StringSplitOptions.None);
 
                         for (int i = 0; i < outputData.Length; i++)
                         {

@@ -70,12 +70,12 @@ namespace CalroNex
                             break;
                         }
                         cnt++;
-                        String Data = App.reader.ReadLine();
+                        String line = App.reader.ReadLine();
                         // Empty lines are not sent. For the lines "a", "" and "b" the request is
                         // "a$=$b$=$", so the blank line does not reach the output.
-                        if(Data.Length != 0)
+                        if(line.Length != 0)
                         {
-                            DataString.Append(Data + "$=$");
+                            DataString.Append(line + "$=$");
                         }
 
                         App.ObjPageObjects.ObjProgress.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
