@@ -722,8 +722,8 @@ namespace CalroNex
                                      where files.ToLower().EndsWith(".doc")
                                      select files).ToArray();
                         string[] strRtf = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                              where files.ToLower().EndsWith(".rtf")
-                                              select files).ToArray();
+                                           where files.ToLower().EndsWith(".rtf")
+                                           select files).ToArray();
                         strPdf = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
                                   where files.ToLower().EndsWith(".pdf")
                                   select files).ToArray();
@@ -915,8 +915,8 @@ namespace CalroNex
                              where files.ToLower().EndsWith(".doc")
                              select files).ToArray();
                 string[] strRtf = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                      where files.ToLower().EndsWith(".rtf")
-                                      select files).ToArray();
+                                   where files.ToLower().EndsWith(".rtf")
+                                   select files).ToArray();
                 strPdf = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
                           where files.ToLower().EndsWith(".pdf")
                           select files).ToArray();
@@ -964,8 +964,8 @@ namespace CalroNex
                           where files.ToLower().EndsWith(".xml")
                           select files).ToArray();
                 string[] strXlf = (from files in Directory.GetFiles(inputDInfo.FullName.ToString())
-                                    where files.ToLower().EndsWith(".xlf")
-                                    select files).ToArray();
+                                   where files.ToLower().EndsWith(".xlf")
+                                   select files).ToArray();
 
                 strFiles = strXml.Concat(strXlf).ToArray();
 
