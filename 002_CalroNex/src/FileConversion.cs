@@ -662,7 +662,6 @@ namespace CalroNex
                                    select files).ToArray();
                         strFiles = new String[strWord.Length];
                         strWord.CopyTo(strFiles, 0);
-                        (from x in strFiles select x).ToArray();
 
                     }
                     else if (App.fType == "odt")
@@ -672,7 +671,6 @@ namespace CalroNex
                                    select files).ToArray();
                         strFiles = new String[strWord.Length];
                         strWord.CopyTo(strFiles, 0);
-                        (from x in strFiles select x).ToArray();
                     }
                     else if (App.fType == "ods")
                     {
@@ -681,7 +679,6 @@ namespace CalroNex
                                    select files).ToArray();
                         strFiles = new String[strWord.Length];
                         strWord.CopyTo(strFiles, 0);
-                        (from x in strFiles select x).ToArray();
                     }
                     else if (App.fType == "excel")
                     {
@@ -698,7 +695,6 @@ namespace CalroNex
                         strFiles = new String[strExcel2007.Length + strExcel97.Length];
                         strExcel2007.CopyTo(strFiles, 0);
                         strExcel97.CopyTo(strFiles, strExcel2007.Length);
-                        (from x in strFiles select x).ToArray();
                     }
                     else if (App.fType == "ppt")
                     {
@@ -711,7 +707,6 @@ namespace CalroNex
                         strFiles = new String[strPPt2007.Length + strPPt97.Length];
                         strPPt2007.CopyTo(strFiles, 0);
                         strPPt97.CopyTo(strFiles, strPPt2007.Length);
-                        (from x in strFiles select x).ToArray();
                     }
                     else if (App.fType == "word")
                     {
@@ -735,7 +730,6 @@ namespace CalroNex
                         // 1 pdf and 3 rtf give length 7: docx at 0–1, doc at 2, pdf at 3, rtf at
                         // 4–6.
                         strRtf.CopyTo(strFiles, strPdf.Length + strWord97.Length + strWord2007.Length);
-                        (from x in strFiles select x).ToArray();
                     }
                     else if (App.fType == "html")
                     {
@@ -748,7 +742,6 @@ namespace CalroNex
                         strFiles = new String[strWord.Length + stHTMLOldForm.Length];
                         strWord.CopyTo(strFiles, 0);
                         stHTMLOldForm.CopyTo(strFiles, strWord.Length);
-                        (from x in strFiles select x).ToArray();
                     }
                     else if (App.fType == "csv")
                     {
@@ -757,7 +750,6 @@ namespace CalroNex
                                    select files).ToArray();
                         strFiles = new String[strWord.Length];
                         strWord.CopyTo(strFiles, 0);
-                        (from x in strFiles select x).ToArray();
                     }
                     else if (App.fType == "srt")
                     {
@@ -766,7 +758,6 @@ namespace CalroNex
                                    select files).ToArray();
                         strFiles = new String[strWord.Length];
                         strWord.CopyTo(strFiles, 0);
-                        (from x in strFiles select x).ToArray();
                     }                   
                     else if (App.fType == "xliff")
                     {
@@ -775,7 +766,6 @@ namespace CalroNex
                                   select files).ToArray();
                         strFiles = new String[strXml.Length];
                         strXml.CopyTo(strFiles, 0);
-                        (from x in strFiles select x).ToArray();
                     }
 
                     
@@ -857,7 +847,6 @@ namespace CalroNex
                            select files).ToArray();
                 strFiles = new String[strWord.Length];
                 strWord.CopyTo(strFiles, 0);
-                (from x in strFiles select x).ToArray();
             }
             else if (App.fType == "odt")
             {
@@ -866,7 +855,6 @@ namespace CalroNex
                            select files).ToArray();
                 strFiles = new String[strWord.Length];
                 strWord.CopyTo(strFiles, 0);
-                (from x in strFiles select x).ToArray();
             }
             else if (App.fType == "ods")
             {
@@ -875,7 +863,6 @@ namespace CalroNex
                            select files).ToArray();
                 strFiles = new String[strWord.Length];
                 strWord.CopyTo(strFiles, 0);
-                (from x in strFiles select x).ToArray();
             }
             else if (App.fType == "excel")
             {
@@ -889,7 +876,6 @@ namespace CalroNex
                 strFiles = new String[strExcel2007.Length + strExcel97.Length];
                 strExcel2007.CopyTo(strFiles, 0);
                 strExcel97.CopyTo(strFiles, strExcel2007.Length);
-                (from x in strFiles select x).ToArray();
 
             }
             else if (App.fType == "ppt")
@@ -904,7 +890,6 @@ namespace CalroNex
                 strFiles = new String[strPPt2007.Length + strPPt97.Length];
                 strPPt2007.CopyTo(strFiles, 0);
                 strPPt97.CopyTo(strFiles, strPPt2007.Length);
-                (from x in strFiles select x).ToArray();
             }
             else if (App.fType == "word")
             {
@@ -925,7 +910,6 @@ namespace CalroNex
                 strWord97.CopyTo(strFiles, strWord2007.Length);
                 strPdf.CopyTo(strFiles, strWord2007.Length + strWord97.Length);
                 strRtf.CopyTo(strFiles, strWord2007.Length + strWord97.Length + strPdf.Length);
-                (from x in strFiles select x).ToArray();
             }
             else if (App.fType == "html")
             {
@@ -938,7 +922,6 @@ namespace CalroNex
                 strFiles = new String[strWord.Length + stHTMLOldForm.Length];
                 strWord.CopyTo(strFiles, 0);
                 stHTMLOldForm.CopyTo(strFiles, strWord.Length);
-                (from x in strFiles select x).ToArray();
             }
             else if (App.fType == "csv")
             {
@@ -947,7 +930,6 @@ namespace CalroNex
                            select files).ToArray();
                 strFiles = new String[strWord.Length];
                 strWord.CopyTo(strFiles, 0);
-                (from x in strFiles select x).ToArray();
             }
             else if (App.fType == "srt")
             {
@@ -956,7 +938,6 @@ namespace CalroNex
                            select files).ToArray();
                 strFiles = new String[strWord.Length];
                 strWord.CopyTo(strFiles, 0);
-                (from x in strFiles select x).ToArray();
             }
             else if (App.fType == "xliff")
             {
@@ -969,7 +950,6 @@ namespace CalroNex
 
                 strFiles = strXml.Concat(strXlf).ToArray();
 
-                (from x in strFiles select x).ToArray();
             }
             var listedFiles = (from c in (from s in strFiles select s).ToArray() where c != null select c).ToArray();
 
