@@ -420,7 +420,6 @@ namespace CalroNex
                                     {
                                         break;
                                     }
-                                    entry.Split('^').FirstOrDefault();
                                     r = r + entry.Split('^').FirstOrDefault();
                                     r = r.Replace("\0", "").Replace("\r", "").Replace("\r\n", "").Replace("\0M\r", "");
                                     r = r + ' ';

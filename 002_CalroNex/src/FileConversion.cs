@@ -770,7 +770,7 @@ namespace CalroNex
 
                     
                     
-                    var listedFiles = (from c in (from s in strFiles select s).ToArray() where c != null select c).ToArray();
+                    var listedFiles = (from c in strFiles where c != null select c).ToArray();
 
                     foreach (string file in listedFiles)
                     {
@@ -951,7 +951,7 @@ namespace CalroNex
                 strFiles = strXml.Concat(strXlf).ToArray();
 
             }
-            var listedFiles = (from c in (from s in strFiles select s).ToArray() where c != null select c).ToArray();
+            var listedFiles = (from c in strFiles where c != null select c).ToArray();
 
             foreach (string file in listedFiles)
             {
